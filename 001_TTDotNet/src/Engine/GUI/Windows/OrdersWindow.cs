@@ -1,0 +1,131 @@
+using System.Drawing;
+using TTDotNet.Engine.Vehicles;
+using TTDotNet.Engine.Create.Tools;
+using TTDotNet.Engine.GUI.Buttons;
+using TTDotNet.Engine.GUI;
+
+namespace TTDotNet.Engine.GUI.Windows
+{
+    /// <summary>
+    /// Lists a vehicle's orders, one row per stop. While the GoTo box is checked, this window
+    /// claims the station-select tool, and Update turns the picked station into a new order.
+    /// </summary>
+    public class OrdersWindow : Window
+    {
+        private Vehicle vehc;
+        private int listboxNum;
+        private int gotoBox;
+
+        public OrdersWindow(Vehicle vehicle, PointF screenLocation)
+            : base()
+        {
+            vehc = vehicle;
+            int buttonWidth = 24, borderWidth = 2, buttonHeight = 64;
+            // The width fits the bottom row of buttons plus the resize handle: 7*64 + 24 + 9*2 =
+            // 490 wide by 200 high.
+            this.MinimumSize = new SizeF(7 * buttonHeight + buttonWidth + 9 * borderWidth, 200);
+
+            float width = this.MinimumSize.Width, height = this.MinimumSize.Height;
+
+            SetScreenRectangle(new RectangleF(screenLocation, this.MinimumSize));
+
+            int cnt = 0;
+
+            windowControls[cnt++] = new Label(new RectangleF(new PointF(0, 0), new SizeF(width, height)), "", 1f, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/black.jpg"), Microsoft.DirectX.Direct3D.DrawTextFormat.Center | Microsoft.DirectX.Direct3D.DrawTextFormat.VerticalCenter);
+            windowControls[cnt++] = new CloseButton(new RectangleF(new PointF(borderWidth, borderWidth), new SizeF(buttonWidth, buttonWidth)), Game.textureCacher.LoadTexture("artwork/128/close.jpg"), Game.textureCacher.LoadTexture("artwork/128/closeDown.jpg"), this);
+            windowControls[cnt++] = new TitleBar(new RectangleF(new PointF(buttonWidth + 2 * borderWidth, borderWidth), new SizeF(width - (buttonWidth + 3 * borderWidth), buttonWidth)), vehc.Name, 15, System.Drawing.Color.White, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdOrange.jpg"), this);
+            // The height left after the title row and the button row, each buttonWidth tall plus
+            // borders: 200 - 48 - 8 = 144.
+            float listHeight = (height - 2 * buttonWidth - 4 * borderWidth);
+            // Each item is a fifth of the list height, so five rows show at the minimum size (28.8
+            // each).
+            windowControls[cnt++] = new ListBox(new RectangleF(new PointF(borderWidth, buttonWidth + 2 * borderWidth), new SizeF(width - 2 * borderWidth, listHeight)), 24, "", 1, Color.Black, "Arial", listHeight / 5, Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"));
+            // Update finds the list by this index, so controls must keep this insertion order.
+            listboxNum = cnt - 1;
+
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(borderWidth, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Skip", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(2 * borderWidth + buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Delete", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt - 1].Disabled = true;
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(3 * borderWidth + 2 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Non-Stop", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt - 1].Disabled = true;
+            windowControls[cnt++] = new CheckBox(new RectangleF(new PointF(4 * borderWidth + 3 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "GoTo", 11, Color.Black, "Arial", false, Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            // Checking or unchecking GoTo switches station selection on or off for this window.
+            windowControls[cnt - 1].OnControl += new Control.ControlDelegate(SelectGoToStation);
+            // Update unchecks this box once a station has been added.
+            gotoBox = cnt - 1;
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(5 * borderWidth + 4 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Full Load", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt - 1].Disabled = true;
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(6 * borderWidth + 5 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Unload", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt - 1].Disabled = true;
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(7 * borderWidth + 6 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Transfer", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt - 1].Disabled = true;
+
+            windowControls[cnt++] = new ResizeButton(new RectangleF(new PointF(width - buttonWidth - borderWidth, height - borderWidth - buttonWidth), new SizeF(buttonWidth, buttonWidth)), Game.textureCacher.LoadTexture("artwork/128/resize_handle.jpg"), Game.textureCacher.LoadTexture("artwork/128/resize_handle_down.jpg"), this);
+
+            ListBox lb = windowControls[listboxNum] as ListBox;
+            float itemHeight = lb.ItemHeight;
+            // Existing orders become rows in the order the vehicle holds them.
+            foreach (Order ord in vehc.Orders)
+            {
+                ListableItem li = lb.AddItem();
+                // The origin is relative to the row, because ListableItem offsets its parts by its
+                // own position.
+                RadioButton rb = new RadioButton(1, new RectangleF(new PointF(0, 0), new SizeF(li.Area.Width, li.Area.Height)), ord.DestinationStation.Name, 14, Color.Black, "Arial", false, false, Game.textureCacher.LoadTexture("artwork/colours/dark_spring_green.jpg"), Game.textureCacher.LoadTexture("artwork/colours/white.jpg"));
+                li.AddControl(rb);
+            }
+        }
+
+        public override void Update()
+        {
+            // This runs on every update, but it only acts while the station-select tool is active.
+            if (Game.toolbox.IsActive(ToolType.StationSelect))
+            {
+                StationSelectTool tool = Game.toolbox.GetTool(ToolType.StationSelect) as StationSelectTool;
+                // OpenWindows is false only while GoTo is checked, so a selection made without
+                // GoTo is left alone.
+                if (tool.Selected != null && !tool.OpenWindows)
+                {
+                    ListBox lb = windowControls[listboxNum] as ListBox;
+                    int selID = lb.SelectedItem;
+                    // The new row goes in at the currently selected index.
+                    ListableItem li = lb.AddItemAt(selID);
+                    Order ord = new Order(tool.Selected, OrderType.None);
+                    vehc.AddOrder(ord);
+                    RadioButton rb = new RadioButton(1, new RectangleF(new PointF(0, 0), new SizeF(li.Area.Width, li.Area.Height)), ord.DestinationStation.Name, 14, Color.Black, "Arial", false, false, Game.textureCacher.LoadTexture("artwork/colours/dark_spring_green.jpg"), Game.textureCacher.LoadTexture("artwork/colours/white.jpg"));
+                    li.AddControl(rb);
+                    // Resetting the tool, unchecking GoTo and restoring OpenWindows together stop
+                    // the same pick from being added again on the next update.
+                    tool.Reset();
+                    (windowControls[gotoBox] as CheckBox).Checked = false;
+                    tool.OpenWindows = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// data must be a boxed bool holding the check state, or the cast throws.
+        /// </summary>
+        void SelectGoToStation(object data, object tag)
+        {
+            bool value = (bool)data;
+            if (value)
+            {
+                (Game.toolbox.GetTool(ToolType.StationSelect) as StationSelectTool).OpenWindows = false; // Enable station selection
+            }
+            else
+            {
+                (Game.toolbox.GetTool(ToolType.StationSelect) as StationSelectTool).OpenWindows = true; // Disable station selection
+            }
+        }
+
+        /// <summary>
+        /// If the window closes while GoTo is still checked, the tool is handed back here so it is
+        /// not left claimed.
+        /// </summary>
+        public override void Close()
+        {
+            (Game.toolbox.GetTool(ToolType.StationSelect) as StationSelectTool).OpenWindows = true;
+            base.Close();
+        }
+    }
+}
