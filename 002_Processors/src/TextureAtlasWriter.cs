@@ -18,11 +18,11 @@ namespace Processors
             output.WriteObject(value.coordinates);
         }
 
-        public override string GetRuntimeType(Microsoft.Xna.Framework.TargetPlatform targetPlatform) {
+        public override string GetRuntimeType(TargetPlatform targetPlatform) {
             return typeof(TextureAtlas).AssemblyQualifiedName;
         }
 
-        public override string GetRuntimeReader(Microsoft.Xna.Framework.TargetPlatform targetPlatform) {
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) {
             // This must match the reader's namespace, class and assembly name, or loading at
             // runtime fails.
             return "Processors.TextureAtlasReader, TTProcessors, Version=1.0.0.0, Culture=neutral";

@@ -20,11 +20,11 @@ namespace Processors
             output.Write(value.Height);
         }
 
-        public override string GetRuntimeType(Microsoft.Xna.Framework.TargetPlatform targetPlatform) {
+        public override string GetRuntimeType(TargetPlatform targetPlatform) {
             return typeof(TextureCoordinate).AssemblyQualifiedName;
         }
 
-        public override string GetRuntimeReader(Microsoft.Xna.Framework.TargetPlatform targetPlatform) {
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) {
             // Must name TextureCoordinateReader's namespace, class and assembly, or loading at
             // runtime fails.
             return "Processors.TextureCoordinateReader, TTProcessors, Version=1.0.0.0, Culture=neutral";

@@ -52,7 +52,7 @@ namespace TTDotNet.Engine
             //  the width and height of the building are swapped.
 
             /////////////////////////////////////////////////
-            bool regular = (rotType == RotateType.Regular || rotType == RotateType.OneEighty);
+            bool regular = (rotType == RotateType.Zero || rotType == RotateType.OneEighty);
 
             float x = -1.0f, z = -1.0f;
             if (regular)

@@ -37,7 +37,6 @@ using MeshManager = TTDotNet.Engine.ThreeDEngine.MeshManager;
 using TextureCacher = TTDotNet.Engine.ThreeDEngine.TextureCacher;
 using GridPickData = TTDotNet.Engine.ThreeDEngine.GridPickData;
 using AJCamera = TTDotNet.Engine.ThreeDEngine.AJCamera;
-using SceneManager = TTDotNet.Engine.ThreeDEngine.SceneManager;
 using LandscapingTool = TTDotNet.Engine.Create.Tools.LandscapingTool;
 using Toolbox = TTDotNet.Engine.Create.Tools.Toolbox;
 using ToolType = TTDotNet.Engine.Create.Tools.ToolType;
@@ -45,7 +44,6 @@ using StationSelectTool = TTDotNet.Engine.Create.Tools.StationSelectTool;
 using RoadDepotTool = TTDotNet.Engine.Create.Tools.RoadDepotTool;
 using BusStationTool = TTDotNet.Engine.Create.Tools.BusStationTool;
 using Coordinate = TTDotNet.Util.Coordinate;
-using DDCoordinate = TTDotNet.Util.DDCoordinate;
 using DDDCoordinate = TTDotNet.Util.DDDCoordinate;
 using Company = TTDotNet.Engine.Companies.Company;
 using Vehicle = TTDotNet.Engine.Vehicles.Vehicle;
@@ -112,6 +110,9 @@ namespace TTDotNet.Engine {
 
         // Indicator for closing the application.
         private bool quitting = false;
+
+        // True while a frame is due in this Idle event, where PeekMessage is missing.
+        private bool renderOnIdle = false;
 
         // Timer used by the rendering engine.
         private Stopwatch loopTimer;
@@ -423,6 +424,7 @@ namespace TTDotNet.Engine {
                     Environment.Exit(1);
                 }
             }
+            if (quitting) Close();
         }
 
         /// <summary>
@@ -437,6 +439,9 @@ namespace TTDotNet.Engine {
                     return !NativeMethods.PeekMessage(
                         out
                         msg, IntPtr.Zero, 0, 0, 0);
+                } catch (EntryPointNotFoundException) {
+                    // No PeekMessage here (Mono): one frame is rendered per Idle event.
+                    return renderOnIdle = !renderOnIdle;
                 } catch (Exception e) {
                     GameLogger we = new GameLogger(e);
                     return false;
@@ -989,6 +994,11 @@ namespace TTDotNet.Engine {
     }
 
     public class NativeMethods {
+        /// <summary>
+        /// Win32 message identifier, as PeekMessage fills it in.
+        /// </summary>
+        public enum WindowMessage : uint { }
+
         /// <summary>
         /// Field order and types follow the Win32 MSG layout so PeekMessage can fill the struct
         /// through marshaling.

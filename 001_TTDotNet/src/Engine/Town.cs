@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using TTDotNet.Engine.Players;
 using TTDotNet.Engine.Industries;
 using TTDotNet.Engine.Stations;
 using TTDotNet.Engine.Create;
-using TTDotNet.Engine.NameGenerator;
 using TTDotNet.Engine.Files;
-using TTDotNet.Engine.Cargo;
-using TTDotNet.Engine.Messaging;
 using TTDotNet.Util;
 
 namespace TTDotNet.Engine

@@ -2,7 +2,6 @@ using TTDotNet.Engine.Industries;
 using TTDotNet.Engine.Companies;
 using TTDotNet.Engine.Networks;
 using TTDotNet.Engine.Files;
-using TTDotNet.Engine.Cargo;
 using TTDotNet.Util;
 
 namespace TTDotNet.Engine.Stations

@@ -7,7 +7,6 @@ using Microsoft.DirectX.Direct3D;
 
 using TTDotNet.Engine;
 using TTDotNet.Engine.ThreeDEngine;
-using TTDotNet.Engine.Terrain.Towns;
 using TTDotNet.Util;
 using TTDotNet.Engine.Stations;
 using TTDotNet.Engine.Vehicles;

@@ -3,10 +3,6 @@ namespace TTDotNet.Engine.Vehicles
     using TTDotNet.Engine.Stations;
     using TTDotNet.Util;
 
-
-    public enum OrderType
-    { Unload, Load, FullLoad, None}
-
     /// <summary>
     /// An order pairs a destination station with what the vehicle should do there.
     /// </summary>

@@ -202,7 +202,7 @@ namespace TTDotNet.Engine.Create.Tools {
         /// </summary>
         private bool CheckRoadBuild(DDDCoordinate coord, RotateType type) {
             SlopeType slope = Game.gameWorld.Map.GetTileSlopeType(coord.X, coord.Z);
-            if (!(slope == SlopeType.NoSlope || slope == SlopeType.FlatSlope)) {
+            if (!(slope == SlopeType.Flat || slope == SlopeType.FlatSlope)) {
                 return false;
             }
             return true;

@@ -1,18 +1,9 @@
 using TTDotNet.Util;
 using TTDotNet.Engine.ThreeDEngine;
 using TTDotNet.Engine.Stations.Depot;
-using TTDotNet.Engine.Stations.Depot.Award;
-using TTDotNet.Data.Track;
 using TTDotNet.Engine.Stations;
-using TTDotNet.Data.Track.Pathfinding;
-using TTDotNet.Data.Goods;
-using TTDotNet.Data.Goods.Passengers;
-using TTDotNet.Data.Goods.Freight;
-using TTDotNet.Data.Goods.Specialised;
 using System.Windows.Forms;
 using System.Drawing;
-using TTDotNet.Engine.Stations.Specialised;
-using TTDotNet.Data.Goods.Passengers.Creation;
 
 namespace TTDotNet.Engine.Create.Tools
 {

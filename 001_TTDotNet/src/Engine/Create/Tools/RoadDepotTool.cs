@@ -2,13 +2,9 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using TTDotNet.Util;
-using TTDotNet.Data.Track;
-using TTDotNet.Data.Track.Pathfinding;
 using TTDotNet.Engine;
-using TTDotNet.Engine.Vehicles.Infrastructure;
 using TTDotNet.Engine.Stations.Depot;
 using TTDotNet.Engine.ThreeDEngine;
-using TTDotNet.Data.Track.OSLines;
 
 namespace TTDotNet.Engine.Create.Tools
 {

@@ -8,7 +8,6 @@ using TTDotNet.Util;
 using TTDotNet.Engine.Vehicles;
 using TTDotNet.Engine.GUI.Windows.Depot;
 using TTDotNet.Engine.Stations;
-using TTDotNet.Engine.Districts;
 using TTDotNet.Engine.GUI;
 using TTDotNet.Engine.GUI.Windows.Depot.Vehicles;
 using TTDotNet.Engine.GUI.Windows.Info;

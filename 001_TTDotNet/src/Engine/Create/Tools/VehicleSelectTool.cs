@@ -3,7 +3,6 @@ using System.Drawing;
 using TTDotNet.Util;
 
 using TTDotNet.Engine.Terrain;
-using TTDotNet.Engine.Buildings;
 
 using TTDotNet.Engine.ThreeDEngine;
 using TTDotNet.Engine.GUI.Windows;
@@ -14,7 +13,7 @@ namespace TTDotNet.Engine.Create.Tools
 {
     public class VehicleSelectTool : Tool
     {
-        public VehicleSelectTool( Game game ) : base( game, Tool.ToolType.VehicleSelect ) { }
+        public VehicleSelectTool( Game game ) : base( game, ToolType.VehicleSelect ) { }
 
         public override void MouseDown( Point mouseLocation, GridPickData data )
         {

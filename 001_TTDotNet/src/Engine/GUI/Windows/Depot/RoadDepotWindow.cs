@@ -5,7 +5,6 @@ using System.Drawing;
 using TTDotNet.Engine.Stations.Depot;
 using TTDotNet.Engine.GUI.Buttons;
 using TTDotNet.Engine.Vehicles;
-using TTDotNet.Engine.Vehicles.BuiltInVehicles;
 
 namespace TTDotNet.Engine.GUI.Windows.Depot
 {

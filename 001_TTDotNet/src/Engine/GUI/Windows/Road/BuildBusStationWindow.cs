@@ -3,13 +3,8 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
 using TTDotNet.Engine.GUI.Buttons;
-using TTDotNet.Engine.GUI.Groups;
-using TTDotNet.Engine.GUI.Labels;
 using TTDotNet.Engine.GUI.Windows;
 using TTDotNet.Engine.Create.Actions;
-using TTDotNet.Engine.Messaging;
-using TTDotNet.Engine.Tween;
-using TTDotNet.Engine.Tween.Easing;
 using TTDotNet.Engine.Networks;
 using TTDotNet.Engine.Create.Tools;
 using TTDotNet.Util;

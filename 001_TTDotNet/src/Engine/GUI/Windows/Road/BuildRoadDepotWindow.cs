@@ -5,7 +5,6 @@ using Microsoft.DirectX.Direct3D;
 
 using TTDotNet.Engine.GUI;
 using TTDotNet.Engine.GUI.Windows;
-using TTDotNet.Engine.GUI.Labels;
 using TTDotNet.Engine.GUI.Buttons;
 using TTDotNet.Engine.Create;
 using TTDotNet.Engine.Create.Tools;

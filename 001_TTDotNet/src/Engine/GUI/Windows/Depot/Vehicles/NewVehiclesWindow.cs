@@ -4,7 +4,6 @@ using Microsoft.DirectX.Direct3D;
 using MsDxVector = Microsoft.DirectX.Vector3;
 using System.Windows.Forms;
 
-using TTDotNet.Engine.Companies.Finance;
 using TTDotNet.Engine.Stations.Depot;
 using TTDotNet.Engine.Vehicles;
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace TTXNA.src.Engine.Exceptions
+namespace TTDotNet.Engine.Exceptions
 {
 	/// <summary>
 	/// Has only the parameterless constructor, so no message or inner exception can be passed.

@@ -1,19 +1,17 @@
 using System;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 
-using TTXNA.src.Util;
-
-namespace TTXNA.src.Engine.Graphics
+namespace TTDotNet.Engine.ThreeDEngine
 {
     /// <summary>
-    /// Free-flying camera: move and turn calls only add to velocity, and Update applies them once
-    /// and then zeroes them.
+    /// Free-flying camera: move and turn calls add to velocity and apply it at once through
+    /// UpdateNow, which then zeroes it. A camera that follows its LookAt builds its view in Update.
     /// </summary>
-    public class TTCamera : TTUpdateable
+    public class AJCamera
     {
+        private static readonly Vector3 Up = new Vector3(0, 1, 0);
+
         private Matrix _viewMatrix, _projectionMatrix;
 
         private Vector3 _right;
@@ -26,7 +24,7 @@ namespace TTXNA.src.Engine.Graphics
 	        private Vector3 _velocity;
 	        private Vector3 _angularVelocity;	
 
-	        private float _fieldOfView = MathHelper.PiOver4;
+	        private float _fieldOfView = (float)Math.PI / 4;
 	        private float _nearPlane = 0.1f;
 	        private float _farPlane = 100000f;
 	
@@ -35,10 +33,10 @@ namespace TTXNA.src.Engine.Graphics
 	        private float _maxVelocity = 5f;
 
             /// <summary>
-            /// A game time whose elapsed span is one second, so UpdateNow applies a full second of
-            /// the queued velocity in one step.
+            /// True for a camera that Update points from Position at LookAt (the vehicle camera);
+            /// false for the free camera, which Update moves by the queued velocity.
             /// </summary>
-            GameTime second = new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, new TimeSpan(0,0,1));
+            private bool _followLookAt;
 
         private float width, height,
 			        _yaw, _pitch, _roll;
@@ -48,52 +46,77 @@ namespace TTXNA.src.Engine.Graphics
 
         /// <summary>
         /// The aspect ratio is a / b, so a zero height gives an infinite aspect and an unusable
-        /// projection.
+        /// projection. followLookAt makes Update look from Position at LookAt (the vehicle camera);
+        /// the free camera gets no Update calls, so the constructor builds its first view.
         /// </summary>
-        public TTCamera(float a, float b) {
+        public AJCamera(float a, float b, bool followLookAt) {
             width = a; height = b;
+            _followLookAt = followLookAt;
             _viewMatrix = Matrix.Identity;
-            _projectionMatrix = Matrix.CreatePerspectiveFieldOfView(_fieldOfView, a / b, _nearPlane, _farPlane);
+            _projectionMatrix = Matrix.PerspectiveFovLH(_fieldOfView, a / b, _nearPlane, _farPlane);
 
-            _position = new Vector3(15, 1, 15);
-	        _velocity = Vector3.Zero;
-	        _angularVelocity = Vector3.Zero;
+            // The map is made after the camera, so the first view stands over tile (2, 2), which
+            // every map has, and looks down across the map towards the town at (10, 10).
+            _position = new Vector3(2, 8, 2);
+	        _velocity = Vector3.Empty;
+	        _angularVelocity = Vector3.Empty;
 
-            _look = new Vector3(-1, 0, -1);
-            _up = Vector3.Up;
+            _look = Vector3.Normalize(new Vector3(1, -1, 1));
+            _up = Up;
+            // Left-handed: right is Up x look. Set before the first pitch, which turns around it.
+            _right = Vector3.Normalize(Vector3.Cross(Up, _look));
 
             _frustumCorners = new Vector3[8];
 
             _frustumPlanes = new Plane[6];
+
+            Update();
         }
 
         public void ChangeAspectRatio(float width, float height)
 	    {
-		    _projectionMatrix = Matrix.CreatePerspectiveFieldOfView(_fieldOfView, width / height, _nearPlane, _farPlane);
+		    _projectionMatrix = Matrix.PerspectiveFovLH(_fieldOfView, width / height, _nearPlane, _farPlane);
 	    }
 
-        public void Update(GameTime elapsedTime)
+        /// <summary>
+        /// The vehicle camera looks from Position at LookAt, with the projection built from the
+        /// current far plane; the free camera applies one second of the queued velocity.
+        /// </summary>
+        public void Update()
+        {
+            if (_followLookAt)
+            {
+                _look = Vector3.Normalize(Vector3.Subtract(_lookAt, _position));
+                _projectionMatrix = Matrix.PerspectiveFovLH(_fieldOfView, width / height, _nearPlane, _farPlane);
+                _viewMatrix = Matrix.LookAtLH(_position, _lookAt, Up);
+                ComputeViewFrustum();
+            }
+            else
+                UpdateNow();
+        }
+
+        private void Update(float elapsedSeconds)
 	    {
 		    // Rotations
-		    Vector3 a = _angularVelocity * (float) elapsedTime.ElapsedGameTime.TotalSeconds;
+		    Vector3 a = _angularVelocity * elapsedSeconds;
 
             // Heading
-		    _look = Vector3.Transform(_look, Matrix.CreateRotationY(a.Y));
+		    _look = Vector3.TransformNormal(_look, Matrix.RotationY(a.Y));
 
 		    // Kept so a pitch step that would tip the look vector past _maxPitch can be undone.
 		    Vector3 oldLook = _look;
             // Pitch
-		    _look = Vector3.Transform(_look, Matrix.CreateFromAxisAngle(_right, a.X));
+		    _look = Vector3.TransformNormal(_look, Matrix.RotationAxis(_right, a.X));
 		    // With a unit look vector, Y is the sine of the pitch, so 0.96 stops it at about 74
-		    // degrees up or down and keeps it clear of the up vector used by CreateLookAt.
+		    // degrees up or down and keeps it clear of the up vector used by LookAtLH.
 		    if (Math.Abs(_look.Y) > _maxPitch)
 			    _look = oldLook;
 
 		    _look.Normalize();
-		    // _right is first set here, so pitch in the first Update turns around a zero axis.
-		    _right = Vector3.Cross(_look, Vector3.Up);
+		    // The constructor sets the first _right, so no pitch turns around a zero axis.
+		    _right = Vector3.Normalize(Vector3.Cross(Up, _look));
 
-		    _angularVelocity = Vector3.Zero;
+		    _angularVelocity = Vector3.Empty;
 
 		    // Movement
 		    float n = _velocity.Length();
@@ -101,17 +124,17 @@ namespace TTXNA.src.Engine.Graphics
 		    // 5, becomes (3, 0, 4).
 		    if (n > _maxVelocity)
 		    {
-				    _velocity /= n / _maxVelocity;
+				    _velocity.Multiply(_maxVelocity / n);
 		    }
 
-		    _position += _velocity * (float)elapsedTime.ElapsedGameTime.TotalSeconds;
+		    _position += _velocity * elapsedSeconds;
 		    _lookAt = _position + _look;
 
 		    // Velocity and angular velocity last only one frame, so movement calls must be
 		    // repeated every frame to keep moving.
-		    _velocity = Vector3.Zero;
+		    _velocity = Vector3.Empty;
 
-		    _viewMatrix = Matrix.CreateLookAt(_position, _lookAt, Vector3.Up);
+		    _viewMatrix = Matrix.LookAtLH(_position, _lookAt, Up);
 
             // The frustum planes depend on the new view matrix, so this must come after it.
             ComputeViewFrustum();
@@ -119,7 +142,7 @@ namespace TTXNA.src.Engine.Graphics
 
         public void UpdateNow()
         {
-            Update(second);
+            Update(1f);
         }
 
         public void MoveForward(float units)
@@ -129,31 +152,39 @@ namespace TTXNA.src.Engine.Graphics
             Vector3 n = _look * units;
             n.Y = 0;
             _velocity += n;
+            UpdateNow();
 	    }
 
 	    public void Strafe(float units)
 	    {
 		    _velocity += _right * units;
+		    UpdateNow();
 	    }
 
         public void Zoom(float units)
 	    {
 		    _velocity += _look * units;
+		    UpdateNow();
 	    }
 
 	    public void UpDown(float units)
 	    {
 		    _velocity.Y += units;
+		    UpdateNow();
 	    }
 
 	    public void AdjustYaw(float radians)
 	    {
-		    _angularVelocity.Y -= radians;
+		    // Left-handed: a positive turn about Y turns the look to the right.
+		    _angularVelocity.Y += radians;
+		    UpdateNow();
 	    }
 
 	    public void AdjustPitch(float radians)
 	    {
-		    _angularVelocity.X -= radians;
+		    // Left-handed: a positive turn about _right turns the look down.
+		    _angularVelocity.X += radians;
+		    UpdateNow();
 	    }
 
 	    public void RotateAroundLook(float radians)
@@ -165,12 +196,14 @@ namespace TTXNA.src.Engine.Graphics
 		    Vector3 point = Vector3.Add(_position, Vector3.Multiply(_look, distance));
 		    // Orbits the camera and its look vector around the ground point it is looking at,
 		    // leaving the height unchanged.
-		    Matrix transform = Matrix.CreateRotationY(radians);
+		    // Negated, so in left-handed space the orbit turns the way it did before.
+		    Matrix transform = Matrix.RotationY(-radians);
 		    Vector3 translatedCameraPosition = Vector3.Subtract(_position, point);
 		    Vector3 rotatedCameraPosition = Vector3.TransformNormal(translatedCameraPosition, transform);
 		    _position = Vector3.Add(point, rotatedCameraPosition);
 
 		    _look = Vector3.TransformNormal(_look, transform);
+		    UpdateNow();
 	    }
 
         public void AdjustRoll(float radians)
@@ -178,7 +211,7 @@ namespace TTXNA.src.Engine.Graphics
             // _right is rebuilt from _look in each Update, so a roll only lasts until the next
             // Update.
             if (radians == 0f) return;
-		    Matrix matrix = Matrix.CreateFromAxisAngle(_look, radians);
+		    Matrix matrix = Matrix.RotationAxis(_look, radians);
 		    _right = Vector3.TransformNormal(_right, matrix);
 		    _up = Vector3.TransformNormal(_up, matrix);
 	    }
@@ -188,10 +221,10 @@ namespace TTXNA.src.Engine.Graphics
 
             Matrix m = _viewMatrix * _projectionMatrix;
             // The inverse of view times projection maps clip-space corners back into world space.
-            Matrix.Invert(ref m, out m);
+            m = Matrix.Invert(m);
 
             // Corners with Z = 0 lie on the near plane and those with Z = 1 on the far plane,
-            // following the XNA projection depth range.
+            // following the Direct3D projection depth range.
             _frustumCorners[0] = new Vector3(-1, -1, 0);
             _frustumCorners[1] = new Vector3(1, -1, 0);
             _frustumCorners[2] = new Vector3(-1, 1, 0);
@@ -201,13 +234,14 @@ namespace TTXNA.src.Engine.Graphics
             _frustumCorners[6] = new Vector3(-1, 1, 1);
             _frustumCorners[7] = new Vector3(1, 1, 1);
 
-            // Vector3.Transform divides by w, which is what brings the projected corners back into
-            // world space.
+            // Vector3.TransformCoordinate divides by w, which is what brings the projected corners
+            // back into world space.
             for (int i = 0; i < _frustumCorners.Length; i++)
             {
-                _frustumCorners[i] = Vector3.Transform(_frustumCorners[i], m);
+                _frustumCorners[i] = Vector3.TransformCoordinate(_frustumCorners[i], m);
             }
 
+            // In left-handed space these windings make every normal point into the frustum.
             // Near
             _frustumPlanes[0] = new Plane(_frustumCorners[0], _frustumCorners[1], _frustumCorners[2]);
 
@@ -227,7 +261,7 @@ namespace TTXNA.src.Engine.Graphics
         /// The sphere counts as outside only when it lies wholly behind one plane, so objects
         /// across the edges are still seen.
         /// </summary>
-        public bool IsInViewFrustum(TTObject unitToCheck)
+        public bool IsInViewFrustum(AJObject unitToCheck)
         {
             for (int i = 0; i < _frustumPlanes.Length; i++)
                     if (_frustumPlanes[i].Normal.X * unitToCheck.GetPosition().X + _frustumPlanes[i].Normal.Y * unitToCheck.GetPosition().Y +
@@ -273,17 +307,17 @@ namespace TTXNA.src.Engine.Graphics
 	    {
 		    // _yaw, _pitch and _roll are never assigned here, so these three angles always read
 		    // zero.
-		    get { return MathHelper.ToDegrees(_yaw); }
+		    get { return Geometry.RadianToDegree(_yaw); }
 	    }
 
 	    public float Pitch
         {
-		    get { return MathHelper.ToDegrees(_pitch); }
+		    get { return Geometry.RadianToDegree(_pitch); }
 	    }
 
 	    public float Roll
         {
-		    get { return MathHelper.ToDegrees(_roll); }
+		    get { return Geometry.RadianToDegree(_roll); }
 	    }
 
 	    public Matrix View
@@ -303,8 +337,8 @@ namespace TTXNA.src.Engine.Graphics
 	    }
 
 	    /// <summary>
-	    /// Update overwrites LookAt from the position and look vector, so a value set here does not
-	    /// last.
+	    /// The free camera's Update overwrites LookAt from the position and look vector, so a value
+	    /// set here does not last there; the vehicle camera looks at it on its next Update.
 	    /// </summary>
 	    public Vector3 LookAt
 	    {
@@ -324,14 +358,34 @@ namespace TTXNA.src.Engine.Graphics
 	    }
 
 	    /// <summary>
-	    /// The projection is built from _farPlane only in the constructor and ChangeAspectRatio, so
-	    /// a new value has no effect before then.
+	    /// The projection is built from _farPlane only in the constructor, ChangeAspectRatio and the
+	    /// vehicle camera's Update, so a new value has no effect before then.
 	    /// </summary>
 	    public float FarClipPlane
 	    {
 		    get { return _farPlane; }
 		    set { this._farPlane = value; }
 	    }
+
+        /// <summary>
+        /// A frustum plane through three points: the normal of (b - a) x (c - a) and D.
+        /// </summary>
+        private struct Plane
+        {
+            public Vector3 Normal;
+            public float D;
+
+            public Plane(Vector3 a, Vector3 b, Vector3 c)
+            {
+                Normal = Vector3.Normalize(Vector3.Cross(Vector3.Subtract(b, a), Vector3.Subtract(c, a)));
+                D = -Vector3.Dot(Normal, a);
+            }
+
+            public float DotCoordinate(Vector3 point)
+            {
+                return Vector3.Dot(Normal, point) + D;
+            }
+        }
 
     }
 }

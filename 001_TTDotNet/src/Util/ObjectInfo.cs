@@ -1,6 +1,6 @@
-using TTXNA.src.Engine.Companies;
+using TTDotNet.Engine.Companies;
 
-namespace TTXNA.src.Util
+namespace TTDotNet.Util
 {
     /// <summary>
     /// A default ObjectInfo has a null owner and a null name.
