@@ -12,14 +12,15 @@ namespace TTDotNet.Engine.GUI.Windows
     /// </summary>
     public class RoadConcWindow : Window
     {
-        int bSize = 48;
+        // 64 wide, so the Tunnel caption fits on its button.
+        int bSize = 64;
         int cSize = 24;
         int border = 2;
 
         public RoadConcWindow(PointF screenLocation)
         {
-            // Five buttons and six borders: 5 * 48 + 6 * 2 = 252 wide; title row, button row and
-            // three borders: 24 + 48 + 6 = 78 high.
+            // Five buttons and six borders: 5 * 64 + 6 * 2 = 332 wide; title row, button row and
+            // three borders: 24 + 64 + 6 = 94 high.
             int wSize = 5 * bSize + 6 * border;
             int hSize = cSize + bSize + 3 * border;
 
