@@ -265,10 +265,11 @@ namespace TTDotNet.Engine.GUI
                     // An EditBox keeps focus when released outside, so typing can continue after
                     // the cursor leaves it.
                     _hasFocus = false;
-                    _mouseDown = false;
 
-                    //Call back if needed
-                    OnMouseRelease(cursor);
+                    //Call back if needed: once, when a press ends out here
+                    if (_mouseDown)
+                        OnMouseRelease(cursor);
+                    _mouseDown = false;
 
                 }
 

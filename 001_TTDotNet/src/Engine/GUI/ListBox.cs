@@ -159,7 +159,7 @@ namespace TTDotNet.Engine.GUI
                 }
                 Point offset = Point.Subtract(cursor, new Size((int)this._size.X, (int)this._size.Y));
                 bool missClick = this.items[i].MouseHandler(offset, new bool[3], 0);
-                if (!missClick && i != this.selectedItem)
+                if (missClick && i != this.selectedItem)
                 {
                     this.selectedItem = i;
                     if (this.OnSelectionChanged != null)
