@@ -87,10 +87,10 @@ namespace TTDotNet.Engine.GUI.Windows
                 {
                     ListBox lb = windowControls[listboxNum] as ListBox;
                     int selID = lb.SelectedItem;
-                    // The new row goes in at the currently selected index.
+                    // The new row and the new order go in at the currently selected index.
                     ListableItem li = lb.AddItemAt(selID);
                     Order ord = new Order(tool.Selected, OrderType.None);
-                    vehc.AddOrder(ord);
+                    vehc.AddOrderAt(ord, selID);
                     RadioButton rb = new RadioButton(1, new RectangleF(new PointF(0, 0), new SizeF(li.Area.Width, li.Area.Height)), ord.DestinationStation.Name, 14, Color.Black, "Arial", false, false, Game.textureCacher.LoadTexture("artwork/colours/dark_spring_green.jpg"), Game.textureCacher.LoadTexture("artwork/colours/white.jpg"));
                     li.AddControl(rb);
                     // Resetting the tool, unchecking GoTo and restoring OpenWindows together stop
