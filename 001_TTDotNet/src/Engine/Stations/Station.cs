@@ -88,6 +88,9 @@ namespace TTDotNet.Engine.Stations
                 // records.
                 FindIndustries();
                 SetupMesh(coord, rotType, ObjectType.Station);
+                // The station is a road node facing rotType, so a road that leaves the next tile
+                // towards it, built before or after, joins it to the network.
+                World.roadNetwork.AddRoad(new Networks.RoadStrip(new List<DDDCoordinate>(new DDDCoordinate[] { ObjectDDDCoordinate }), rotType));
             }
         }
 
