@@ -48,7 +48,9 @@ namespace TTDotNet.Engine.Vehicles
                             rv.GetFinalDestination());
                         rv.SetNewRoadPath(path);
                     }
-                    rv.DoMove(fractionElapsed);
+                    // A stopped vehicle holds where it is.
+                    if (!rv.IsStopped)
+                        rv.DoMove(fractionElapsed);
                 }
             }
             catch (Exception e)
