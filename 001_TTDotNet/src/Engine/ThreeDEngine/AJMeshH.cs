@@ -527,8 +527,9 @@ namespace TTDotNet.Engine.ThreeDEngine
                 pos.X = P.X;
                 pos.Y = P.Y;
                 pos.Z = P.Z;
-                // Yaw comes from Y and pitch from X, matching the order Direct3DX expects.
-                Matrix matrix = Matrix.RotationYawPitchRoll(Geometry.DegreeToRadian(R.Y), Geometry.DegreeToRadian(R.X), Geometry.DegreeToRadian(R.Z)) * 
+                // Yaw comes from Y and pitch from X, matching the order Direct3DX expects. R is
+                // already in radians, as AddNewInstance and RotateInstanceTo store it.
+                Matrix matrix = Matrix.RotationYawPitchRoll(R.Y, R.X, R.Z) * 
                     Matrix.Translation(pos);
 
                 Matrix invMatrix = Matrix.Invert(matrix);
