@@ -18,12 +18,12 @@ namespace TTDotNet.Engine.Vehicles
         }
 
         /// <summary>
-        /// Converts the destination station's location to integer coordinates by casting each
-        /// component, which truncates any fractional part toward zero.
+        /// The destination station's tile and height, by the rule vehicles use for their own
+        /// position (Y times 4, rounded), so a vehicle arriving there matches it on raised land.
         /// </summary>
         public DDDCoordinate GetOrderCoord()
         {
-            return new DDDCoordinate((int)destination.Location.X, (int)destination.Location.Y, (int)destination.Location.Z);
+            return destination.ObjectDDDCoordinate;
         }
 
         public Station DestinationStation
