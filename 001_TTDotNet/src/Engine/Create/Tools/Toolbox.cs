@@ -70,7 +70,7 @@ namespace TTDotNet.Engine.Create.Tools
 
             VehicleSelectTool vsTool = new VehicleSelectTool(game);
             tools[ToolType.VehicleSelect] = vsTool;
-            ssTool.CursorTool = true;
+            vsTool.CursorTool = true;
 
             LandscapingTool landTool = new LandscapingTool(game);
             tools[ToolType.Landscaping] = landTool;
@@ -153,10 +153,9 @@ namespace TTDotNet.Engine.Create.Tools
             tools[toolType].Active = active;
 
             // turn off all other "cursor" tools
-            if (tools[toolType].CursorTool && active)
+            if (!tools[toolType].CursorTool && active)
             {
-                // This loop also clears the tool that was just activated, so activating a cursor
-                // tool leaves every cursor tool inactive.
+                // Turning on a construction tool switches the cursor tools off while it is in use.
                 foreach (Tool t in tools.Values)
                 {
                     if (t.CursorTool) t.Active = false;
@@ -164,8 +163,8 @@ namespace TTDotNet.Engine.Create.Tools
             }
             else     // turn them back on
             {
-                // Any deactivation, and any activation of a non-cursor tool, re-enables every
-                // cursor tool.
+                // Turning a construction tool off, or a cursor tool on, re-enables every cursor
+                // tool.
                 foreach (Tool t in tools.Values)
                 {
                     if (t.CursorTool) t.Active = true;
