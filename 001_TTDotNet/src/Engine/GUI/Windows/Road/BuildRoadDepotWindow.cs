@@ -85,6 +85,7 @@ namespace TTDotNet.Engine.GUI.Windows.Road
                 RotateType rType = (RotateType)tag;
 
                 ((RoadDepotTool)Game.toolbox.GetTool(ToolType.RoadDepot)).SetRotation(rType);
+                Game.toolbox.ChangeToolStatus(ToolType.RoadDepot, true);
 
             }
             else if (cData == ControlStateChange.Deselected)
