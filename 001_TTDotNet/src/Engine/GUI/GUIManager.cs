@@ -97,7 +97,7 @@ namespace TTDotNet.Engine.GUI
             for ( int i = gameWindows.Count - 1; i >= 0; i-- )
             {
                 Window window = gameWindows[i];
-                hit = window.MouseHandler( cursor, buttons, zDelta );
+                hit = window.MouseHandler( cursor, buttons, zDelta ) || hit;
 
                 // A left click on a window moves it to the end of the list, which draws it last
                 // and so in front.
@@ -109,8 +109,7 @@ namespace TTDotNet.Engine.GUI
                     break;
                 }
             }
-            // Holds the result of the last window tried, so it is false when no window took the
-            // event.
+            // True when any window took the event.
             return hit;
         }
 
