@@ -40,7 +40,7 @@ namespace TTDotNet.Engine.Create.Tools
             if (!highlightStart.IsInvalid)
             {
                 SlopeType slopeSelect = Game.gameWorld.Map.GetTileSlopeType(highlightStart.X, highlightStart.Z);
-                if (slopeSelect != SlopeType.FlatSlope)
+                if (slopeSelect == SlopeType.FlatSlope)
                 {
                     int NE = Game.gameWorld.Map.GetCornerHeight(highlightStart.X, highlightStart.Z, Direction.NE);
                     int SE = Game.gameWorld.Map.GetCornerHeight(highlightStart.X, highlightStart.Z, Direction.SE);
