@@ -94,7 +94,7 @@ namespace TTDotNet.Engine.Create.Tools {
 
         public override void MouseUp(Point mouseLocation, GridPickData data) {
             if (!Game.paused) {
-                if (data.Coord.X != -1) {
+                if (data.Coord.X != -1 && !this.dragStart.IsInvalid) {
                     DDDCoordinate coordTo = new DDDCoordinate(data.Coord, Game.gameWorld.Map.GetTileHeight(data.Coord));
                     RotateType finish = data.TileSide;
 
