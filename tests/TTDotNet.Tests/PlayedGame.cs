@@ -55,7 +55,7 @@ namespace TTDotNet.Tests
             Frames(1);
         }
 
-        public void Click(Point p)
+        public new void Click(Point p)
         {
             Press(p);
             Release(p);
