@@ -280,6 +280,13 @@ namespace Microsoft.DirectX.Direct3D
             backBuffer = new Bitmap(size.Width, size.Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
         }
 
+        /// <summary>Remakes the back buffer at the window's size and raises DeviceReset; this device is never lost.</summary>
+        public void Reset(params PresentParameters[] presentationParameters)
+        {
+            CreateBackBuffer(BackBufferSize());
+            if (DeviceReset != null) DeviceReset(this, EventArgs.Empty);
+        }
+
         private void OnWindowResize(object sender, EventArgs e)
         {
             Size size = BackBufferSize();

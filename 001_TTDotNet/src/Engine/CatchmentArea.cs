@@ -24,8 +24,7 @@ namespace TTDotNet.Engine
         public CatchmentArea(Coordinate start, Coordinate end, int size)
         {
             this.catchmentSize = size;
-            // The ends are ordered only by X; Z is kept as given, so a start Z above the end Z
-            // gives an empty Z range.
+            // The ends are ordered by X here; the Z bounds are ordered in AdjustCatchmentSize.
             if (start.X <= end.X)
             {
                 this.start = start;
@@ -48,8 +47,8 @@ namespace TTDotNet.Engine
         {
             // Grows the area by size tiles on every side; start (3,4) and end (5,6) with size 2
             // give (1,2) to (7,8).
-            catchmentStart = new Coordinate(start.X - size, start.Z - size);
-            catchmentEnd = new Coordinate(end.X + size, end.Z + size);
+            catchmentStart = new Coordinate(start.X - size, System.Math.Min(start.Z, end.Z) - size);
+            catchmentEnd = new Coordinate(end.X + size, System.Math.Max(start.Z, end.Z) + size);
         }
 
         /// <summary>

@@ -110,6 +110,8 @@ namespace TTDotNet.Engine {
 
         // Indicator for closing the application.
         private bool quitting = false;
+        // I held down in the last polled frame, so one keystroke toggles wireframe once.
+        private bool wireframeKeyHeld = false;
 
         // True while a frame is due in this Idle event, where PeekMessage is missing.
         private bool renderOnIdle = false;
@@ -638,7 +640,7 @@ namespace TTDotNet.Engine {
                         myCamera.UpDown(-0.05f * speed);
                     }
                     // I - Wireframe Mode
-                    if (keys[Key.I]) {
+                    if (keys[Key.I] && !wireframeKeyHeld) {
                         if (device.RenderState.FillMode != Direct3D.FillMode.WireFrame) {
                             device.RenderState.FillMode = Direct3D.FillMode.WireFrame;
                         } else {
@@ -646,6 +648,7 @@ namespace TTDotNet.Engine {
                             device.RenderState.FillMode = Direct3D.FillMode.Solid;
                         }
                     }
+                    wireframeKeyHeld = keys[Key.I];
 
                     // LEFT and RIGHT arrow keys adjust the yaw
                     if (keys[Key.LeftArrow]) {
@@ -849,6 +852,14 @@ namespace TTDotNet.Engine {
                 device.EndScene();
                 // Present the rendered scene...
                 device.Present();
+            } catch (Direct3D.DeviceLostException) {
+                // A lost device (a locked workstation, say) is not fatal: the frame is dropped and
+                // the device is reset once it can be, which reloads the resources.
+                try {
+                    device.Reset(pres);
+                } catch (Direct3D.DeviceLostException) {
+                    Text = "Device is lost " + DateTime.Now.Second;
+                }
             } catch (Exception err) {
                 GameLogger l = new GameLogger(err);
                 // A failed frame logs the error and exits with code 1.

@@ -76,7 +76,7 @@ namespace TTDotNet.Engine
             while (gameCompanies.ContainsKey(number))
                 number++;
 
-            gameCompanies[number] = new Company(new DateTime(worldDate.Year));
+            gameCompanies[number] = new Company(new DateTime(worldDate.Year, 1, 1));
             return number;
         }
 

@@ -125,7 +125,7 @@ namespace TTDotNet.Engine.GUI
 
             //Call it back if needed
             if (OnControl != null)
-                return true;
+                OnControl(Data, Tag);
 
             //All passed then return user in true
             return true;

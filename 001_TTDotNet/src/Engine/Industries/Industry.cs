@@ -15,6 +15,8 @@ namespace TTDotNet.Engine.Industries
     public class Industry : Building
     {
         private static Dictionary<IndustryType, IndustryInfo> info;
+        // One generator for all, so industries made in quick succession do not share a seed.
+        private static Random rand = new Random();
 
         private IndustryType industryType;
         
@@ -51,7 +53,6 @@ namespace TTDotNet.Engine.Industries
             stationsInRange = new List<Station>();
 
             // get the building (mesh) info for this one
-            Random rand = new Random();
             // Picks one of the meshes for the type at random; a type with no meshes makes Next(0)
             // return 0 and the lookup throw.
             int index = rand.Next(info[type].MeshesAvailable);
@@ -138,16 +139,14 @@ namespace TTDotNet.Engine.Industries
                 cargoInStorage[type] += productionPerMonth[type] * monthlyFraction;
 
                 // distribute the cargo evenly between all stations in range
+                float share = cargoInStorage[type] / stationsInRange.Count;
                 foreach (Station s in stationsInRange)
                 {
-                    // Each station gets the store divided by the station count, worked out from
-                    // what is left at that moment, so with 2 stations and 10 units the first gets
-                    // 5 and the second 2.5.
-                    s.ReceiveCargoFromIndustry(this, new CargoInfo(type, cargoInStorage[type]/stationsInRange.Count));
-                    cargoInStorage[type] -= cargoInStorage[type] / stationsInRange.Count;
+                    // Each station gets the store divided by the station count, so with 2
+                    // stations and 10 units each gets 5.
+                    s.ReceiveCargoFromIndustry(this, new CargoInfo(type, share));
                 }
-                // Whatever was not handed out, all of it when no station is in range, is thrown
-                // away.
+                // With no station in range nothing was handed out, and it is thrown away.
                 cargoInStorage[type] = 0;
             }
         }

@@ -60,14 +60,8 @@ namespace TTDotNet.Engine.Stations
                                     // sources deliver what cargo
                                     foreach (CargoType ct in ii.Produces)
                                     {
-                                        // Produced and accepted cargo types share one map, so an
-                                        // industry is listed under every cargo it makes or takes.
-                                        if (!industriesInCatchment.ContainsKey(ct))
-                                        {
-                                            industriesInCatchment[ct] = new List<Industry>();
-                                        }
-                                        industriesInCatchment[ct].Add(indust);
-
+                                        // Only the cargo an industry takes lists it for delivery
+                                        // below; what it makes gets a store here.
                                         cargoAtStation[ct] = new Dictionary<Industry, float>();
                                     }
 
@@ -78,7 +72,7 @@ namespace TTDotNet.Engine.Stations
                                             industriesInCatchment[ct] = new List<Industry>();
                                         }
                                         industriesInCatchment[ct].Add(indust);
-                                        Accepts.Add(ct);
+                                        AddAcceptingCargo(ct);
 
                                         cargoAtStation[ct] = new Dictionary<Industry, float>();
                                     }

@@ -23,6 +23,8 @@ namespace TTDotNet.Engine.Stations
         /// station.
         /// </summary>
         private static Dictionary<StationType, StationInfo> info;
+        // One generator for all, so stations built in quick succession do not share a seed.
+        private static Random rand = new Random();
 
         protected StationType stationType;
         protected Companies.Company companyOwnedBy;
@@ -67,9 +69,6 @@ namespace TTDotNet.Engine.Stations
             cargoAtStation = new Dictionary<CargoType, Dictionary<Industry, float>>();
 
             this.Name = name;
-            // A new clock-seeded Random per station, so stations built in quick succession can
-            // pick the same mesh variation.
-            Random rand = new Random();
             Int32 buildingVariation = rand.Next(info[type].MeshesAvailable);
 
             // buildingInfo must be set before NotifyTiles, which reads its dimensions and occupied
@@ -172,7 +171,7 @@ namespace TTDotNet.Engine.Stations
         public List<CargoPacket> GetCargoFromStorage(CargoType type, Int32 maxAmount)
         {
             // Return a list of all sources and amounts since they should be removed
-            Int32 sum = 0;
+            Single sum = 0;
             List<CargoPacket> packetList = new List<CargoPacket>();
             List<Industry> toRemove = new List<Industry>();
             foreach (Industry indust in cargoAtStation[type].Keys)
@@ -190,7 +189,7 @@ namespace TTDotNet.Engine.Stations
                 else
                 {
                     packetList.Add(new CargoPacket(new CargoInfo(type, cargoAtStation[type][indust]), Game.gameWorld.CurrentDate, indust));
-                    sum += (Int32)cargoAtStation[type][indust];
+                    sum += cargoAtStation[type][indust];
                     toRemove.Add(indust);
                 }
             }

@@ -418,8 +418,10 @@ namespace TTDotNet.Engine.Terrain
 
         public void CancelEdit()
         {
-            // Previous heights are written back in the order the edits were made. The grid is not
-            // told, so this is only correct before UpdateLand.
+            // Previous heights are written back newest first, so a corner edited twice ends at the
+            // height it had before the first edit. The grid is not told, so this is only correct
+            // before UpdateLand.
+            beforeUpdate.Reverse();
             foreach (CornerHeight ch in beforeUpdate)
             {
                 cornerHeight[ch.X, ch.Z] = ch.Height;

@@ -76,6 +76,7 @@ namespace TTDotNet.Engine.ThreeDEngine
         public void ChangeAspectRatio(float width, float height)
 	    {
 		    _projectionMatrix = Matrix.PerspectiveFovLH(_fieldOfView, width / height, _nearPlane, _farPlane);
+		    this.width = width; this.height = height;
 	    }
 
         /// <summary>
@@ -189,9 +190,9 @@ namespace TTDotNet.Engine.ThreeDEngine
 
 	    public void RotateAroundLook(float radians)
 	    {
-		    // Distance along _look to the ground plane y = 0; a horizontal look (Y = 0) makes this
-		    // infinite.
-		    float distance = _position.Y / -_look.Y;
+		    // Distance along _look to the ground plane y = 0. A look that does not point down meets
+		    // no ground ahead, so the camera turns where it stands.
+		    float distance = _look.Y < 0 ? _position.Y / -_look.Y : 0;
 
 		    Vector3 point = Vector3.Add(_position, Vector3.Multiply(_look, distance));
 		    // Orbits the camera and its look vector around the ground point it is looking at,

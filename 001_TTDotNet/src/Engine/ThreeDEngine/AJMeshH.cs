@@ -236,6 +236,8 @@ namespace TTDotNet.Engine.ThreeDEngine
             catch (Exception e)
             {
                 System.Windows.Forms.MessageBox.Show("Error Loading mesh: \n " + e.Message);
+                // Without a mesh there are no materials to read below, so the error goes on up.
+                throw;
             }
 
 
@@ -306,9 +308,8 @@ namespace TTDotNet.Engine.ThreeDEngine
             }
 
             bool a = true;
-            // Same count and same indices in the same order, with no position changed, means the
-            // buffers already hold this frame's data. Rotation changes alone are not detected
-            // here.
+            // Same count and same indices in the same order, with no position or rotation changed,
+            // means the buffers already hold this frame's data.
             if (vis.Count == visibleOnes.Count)
             {
                 for (int i = 0; i < vis.Count; i++)
@@ -323,7 +324,8 @@ namespace TTDotNet.Engine.ThreeDEngine
                     {
                         // Compares against the previous frame's visible list, which is rebuilt
                         // only below, after this check.
-                        if (!instancePositionList[vis[i]].Equals(instancePositionListVisible[i]))
+                        if (!instancePositionList[vis[i]].Equals(instancePositionListVisible[i])
+                            || !instanceRotationList[vis[i]].Equals(instanceRotationListVisible[i]))
                         {
                             result = true;
                             break;
@@ -508,8 +510,7 @@ namespace TTDotNet.Engine.ThreeDEngine
 
         /// <summary>
         /// Tests the ray against each copy in its own object space. When several copies are hit,
-        /// the last one enumerated is returned, not the nearest, and intInf comes from the final
-        /// test made.
+        /// the nearest is returned, with intInf from its test.
         /// </summary>
         public override ObjectInstance Pick(Vector3 rayStart, Vector3 rayDirection, AJCamera camera, out IntersectInformation intInf)
         {
@@ -539,11 +540,13 @@ namespace TTDotNet.Engine.ThreeDEngine
                 rayDirectionTransform.Normalize();
 
                 //Transform the mouse ray into object space as the mesh will be in object space
-                pick = _mesh.Intersect(rayStartTransform, rayDirectionTransform, out intInf);
+                IntersectInformation test;
+                pick = _mesh.Intersect(rayStartTransform, rayDirectionTransform, out test);
 
-                if (pick)
+                if (pick && (hit.GUID == Guid.Empty || test.Dist < intInf.Dist))
                 {
                     hit = new ObjectInstance(this, id);
+                    intInf = test;
                 }
             }
             return hit;

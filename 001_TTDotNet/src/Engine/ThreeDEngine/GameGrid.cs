@@ -483,9 +483,11 @@ namespace TTDotNet.Engine.ThreeDEngine
                     {
                         for (int i = 0; i < gridWidth / splitSize; i++)
                         {
-                            if (vertStreams[i, j] != null)
+                            // Streams still open were locked by EditVertex in this batch.
+                            if (vertStreams[i, j] != null && vertStreams[i, j].CanWrite)
                             {
                                 vertStreams[i, j].Close();
+                                vertexBuffers[i, j].Unlock();
                             }
                         }
                     }
@@ -505,7 +507,7 @@ namespace TTDotNet.Engine.ThreeDEngine
             if (doWrite)
             {
                 // The stream is cached in vertStreams and is deliberately not closed here.
-                // UpdateLand closes it after the whole batch.
+                // UpdateLand closes and unlocks it after the whole batch.
                 dataStream = vertStreams[xSector, zSector];
 
                 if (dataStream == null)
@@ -515,7 +517,7 @@ namespace TTDotNet.Engine.ThreeDEngine
                 }
                 else if (!dataStream.CanWrite)
                 {
-                    dataStream = vertexBuffers[xSector, zSector].Lock(0, 0, LockFlags.None);
+                    dataStream = vertStreams[xSector, zSector] = vertexBuffers[xSector, zSector].Lock(0, 0, LockFlags.None);
                 }
 
                 //assign a single vert to the data stream
@@ -1293,8 +1295,13 @@ namespace TTDotNet.Engine.ThreeDEngine
                 }
 
                 // Ring segments are taken two at a time. Segments 0–1, 2–3, 4–5 and 6–7 map to the
-                // four corners (x+1,z+1), (x+1,z), (x,z) and (x,z+1).
-                if (endIndex < 2)
+                // four corners (x+1,z+1), (x+1,z), (x,z) and (x,z+1). A ray that hit none gives no
+                // corner.
+                if (endIndex < 0)
+                {
+                    return G.Invalid;
+                }
+                else if (endIndex < 2)
                 {
                     return new G(tile.X + 1, tile.Z + 1);
                 }
@@ -1348,7 +1355,7 @@ namespace TTDotNet.Engine.ThreeDEngine
                 // The four tile corners, flattened to the vertex heights, form four triangles with
                 // the centre. Whichever one the ray hits gives the side as a rotation.
                 Vector3 corner0 = new Vector3(tile.X + 0.5f, vertices[xSector, zSector][botRight].Y, tile.Z + 0.5f);
-                Vector3 corner90 = new Vector3(tile.X + 0.5f, vertices[xSector, zSector][topRight].Y, tile.Z - 0.5f);
+                Vector3 corner90 = new Vector3(tile.X + 0.5f, vertices[xSector, zSector][cent].Y, tile.Z - 0.5f);
                 Vector3 corner180 = new Vector3(tile.X - 0.5f, vertices[xSector, zSector][botLeft].Y, tile.Z - 0.5f);
                 Vector3 corner270 = new Vector3(tile.X - 0.5f, vertices[xSector, zSector][topRight].Y, tile.Z + 0.5f);
                 Vector3 centre = new Vector3(tile.X, vertices[xSector, zSector][top].Y, tile.Z);

@@ -146,11 +146,11 @@ namespace TTDotNet.Engine.Vehicles
 
                     if (pathHeight - y > 0)
                     {
-                        xRot = angle;
+                        xRot = -angle;
                     }
                     else if (pathHeight - y < 0 && pathHeight != -1)
                     {
-                        xRot = -angle;
+                        xRot = angle;
                     }
                 }
 

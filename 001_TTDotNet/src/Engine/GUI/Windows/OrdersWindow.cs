@@ -81,9 +81,9 @@ namespace TTDotNet.Engine.GUI.Windows
             if (Game.toolbox.IsActive(ToolType.StationSelect))
             {
                 StationSelectTool tool = Game.toolbox.GetTool(ToolType.StationSelect) as StationSelectTool;
-                // OpenWindows is false only while GoTo is checked, so a selection made without
-                // GoTo is left alone.
-                if (tool.Selected != null && !tool.OpenWindows)
+                // OpenWindows is false only while a GoTo is checked, so a selection made without
+                // GoTo is left alone, and only the window whose GoTo is checked takes it.
+                if (tool.Selected != null && !tool.OpenWindows && (windowControls[gotoBox] as CheckBox).Checked)
                 {
                     ListBox lb = windowControls[listboxNum] as ListBox;
                     int selID = lb.SelectedItem;

@@ -57,13 +57,16 @@ namespace TTDotNet.Engine.GUI.Windows
 
             if (width < MinimumSize.Width)
             {
-                // Below the minimum a factor of 1 leaves the controls at their current size.
+                // Below the minimum a factor of 1 leaves the controls, and the window, at their
+                // current size.
                 widthFactor = 1.0f;
+                width = screenRectangle.Width;
             }
 
             if (height < MinimumSize.Height)
             {
                 heightFactor = 1.0f;
+                height = screenRectangle.Height;
             }
 
             foreach (Control ctrl in windowControls.Values)
