@@ -20,12 +20,13 @@ namespace Processors
 
             //We'll use the strings in here to track duplicates.
             List<string> filenames = new List<string>();
+            List<ExternalReference<object>> references = new List<ExternalReference<object>>();
 
             TextureAtlasContent tex = new TextureAtlasContent();
             ExternalReference<object> er = null;
 
-            // er carries over between iterations, so a repeated atlas file reuses the reference
-            // built when that file first appeared.
+            // A repeated atlas file reuses the reference built when that file first appeared,
+            // kept in references at the same index as the file in filenames.
             foreach (string[] col in input) {
 
                 //The first string is the key for the dictionary.
@@ -51,7 +52,9 @@ namespace Processors
                     context.Logger.LogImportantMessage(System.Environment.CurrentDirectory + "...");
 
                     filenames.Add(file);
+                    references.Add(er);
                 }
+                else er = references[filenames.IndexOf(file)];
 
                 // Uses col[4], col[5], col[7] and col[8] as offset and size; col[6] is skipped.
                 // float.Parse follows the current culture and throws on text that is not a number.

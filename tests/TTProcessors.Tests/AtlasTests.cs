@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework.Content.Pipeline;
+using MonoGame.Framework.Content.Pipeline.Builder;
 using Processors;
 using Xunit;
 
@@ -85,5 +86,26 @@ public class ImporterTests
     [Fact]
     public void FailsOnALineWithoutADoubleTab() {
         Assert.Throws<IndexOutOfRangeException>(() => Import("grass\tatlas.png, 0, 2D, 0, 0, 0, 1, 1\n"));
+    }
+}
+
+public class ProcessorTests
+{
+    // Builds each atlas into a reference named after its file.
+    class Context : PipelineProcessorContext
+    {
+        public Context() : base(new PipelineManager(".", ".", "."), new PipelineBuildEvent()) { }
+        public override ExternalReference<TOutput> BuildAsset<TInput, TOutput>(ExternalReference<TInput> source,
+            string processor, OpaqueDataDictionary parameters, string importer, string asset)
+            => new ExternalReference<TOutput>(source.Filename + ".xnb");
+    }
+
+    [Fact]
+    public void ARepeatedAtlasKeepsItsOwnImage() {
+        string[] Row(string name, string atlas) => new[] { name, atlas, "0", "2D", "0", "0", "0", "1", "1" };
+        var rows = new List<string[]> { Row("a1", "a.png"), Row("b1", "b.png"), Row("a2", "a.png") };
+        var type = typeof(TextureAtlas).Assembly.GetType("Processors.TextureAtlasProcessor");
+        var atlas = ((ContentProcessor<List<string[]>, TextureAtlasContent>)Activator.CreateInstance(type)).Process(rows, new Context());
+        Assert.Equal(atlas.containers["a1"].Filename, atlas.containers["a2"].Filename);
     }
 }
