@@ -431,7 +431,7 @@ namespace TTXNA.src.Engine.Controls
             set
             {
                 _position = value;
-                SetSize(this._size.X, this._size.Y);
+                SetSize(this._size.Width, this._size.Height);
             }
         }
 

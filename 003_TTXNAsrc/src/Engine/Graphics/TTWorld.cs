@@ -61,13 +61,13 @@ namespace TTXNA.src.Engine.Graphics
 
         public void Render(TTCamera camera)
         {
-            // The terrain is also in meshObjects, so it is drawn twice, and this throws if no Map
-            // has been added yet.
-            terrain.Render(camera);
+            // The terrain is drawn first, and not again from meshObjects; before any Map is added
+            // there is none.
+            if (terrain != null) terrain.Render(camera);
 
             for (int i = 0; i < meshObjects.Count; i++)
             {
-                meshObjects[i].Render(camera);
+                if (meshObjects[i] != terrain) meshObjects[i].Render(camera);
             }
         }
 

@@ -64,7 +64,7 @@ namespace TTXNA.src.Engine.Input
 			MouseState newState = gameInput.Mouse.NewState;
 
 			MouseData data = new MouseData();
-			data.CursorLocation = new Point(newState.X - oldState.X, newState.Y - oldState.Y);
+			data.CursorLocation = new Point(newState.X, newState.Y);
 			data.LeftMouseButtonDown = newState.LeftButton == ButtonState.Pressed;
 			data.RightMouseButtonDown = newState.RightButton == ButtonState.Pressed;
 			data.MiddleMouseButtonDown = newState.MiddleButton == ButtonState.Pressed;

@@ -413,6 +413,8 @@ namespace TTXNA.src.Engine.Terrain
         //Undoes the pending terrain edits.
         public void UndoChanges()
         {
+            // Newest first, so a corner edited twice ends at the height it had before both.
+            beforeUpdate.Reverse();
             foreach (CornerHeight vert in beforeUpdate)
             {
                 this.cornerHeight[vert.X, vert.Z] = vert.Height;

@@ -77,8 +77,8 @@ namespace TTXNA.src.Engine.GUI.Windows
 			foreach (Control c in windowControls.Values)
 				c.ResizeBy(widthScale, heightScale);
 
-			screenRectangle.Width = width;
-			screenRectangle.Height = height;
+			screenRectangle.Width *= widthScale;
+			screenRectangle.Height *= heightScale;
 			return true;
 		}
 
