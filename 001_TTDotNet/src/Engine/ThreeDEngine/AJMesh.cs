@@ -342,9 +342,9 @@ namespace TTDotNet.Engine.ThreeDEngine
                     _mesh.UnlockVertexBuffer();
 
                     IndexBuffer oldIB = _mesh.IndexBuffer;
-                    // Each range's indices are read from the start of the index buffer, not from
-                    // the range's own start.
-                    int[] oldIndices = (int[])oldIB.Lock(0, typeof(int), LockFlags.ReadOnly, a.FaceCount * 3);
+                    // Each range's indices are read from the range's own first face; the offset is
+                    // in bytes.
+                    int[] oldIndices = (int[])oldIB.Lock(a.FaceStart * 3 * sizeof(int), typeof(int), LockFlags.ReadOnly, a.FaceCount * 3);
                     int[] newIndices = new int[batchSize * a.FaceCount * 3];
 
                     //arrange indices
@@ -353,9 +353,10 @@ namespace TTDotNet.Engine.ThreeDEngine
                         for (int k = iIndex; k < iIndex + a.FaceCount * 3; k++)
                         {
                             iFace = i * (a.FaceCount * 3) + (k - iIndex);
-                            // Copy i's indices are shifted by i * VertexCount, so they point into
-                            // copy i's vertices.
-                            newIndices[iFace] = oldIndices[k - iIndex] + i * a.VertexCount;
+                            // Mesh indices count from the mesh's first vertex, this buffer's from
+                            // the range's, so VertexStart is taken off; copy i's indices are then
+                            // shifted by i * VertexCount, so they point into copy i's vertices.
+                            newIndices[iFace] = oldIndices[k - iIndex] - a.VertexStart + i * a.VertexCount;
                         }
                     }
                     iIndex += a.FaceCount * 3;
@@ -447,20 +448,37 @@ namespace TTDotNet.Engine.ThreeDEngine
         }
 
         /// <summary>
-        /// Later slots are shifted down one, but lookup entries for the shifted copies are not
-        /// renumbered, and positionData and rotationData keep the removed id.
+        /// Later slots are shifted down one and their lookup entries renumbered, and the removed id
+        /// leaves positionData and rotationData. Rotations are baked into each slot's vertices, so
+        /// copies from the removed slot on are turned back to zero before the shift and turned
+        /// again in their new slots after it, which also leaves the freed last slot unturned.
         /// </summary>
         public void RemoveInstance(Guid instance)
         {
             if (lookup.ContainsKey(instance))
             {
                 int index = lookup[instance];
+                Dictionary<Guid, Vector3> turns = new Dictionary<Guid, Vector3>(rotationData);
+                foreach (Guid key in turns.Keys)
+                {
+                    if (lookup[key] >= index) RotateInstanceTo(new Vector3(), key);
+                }
                 for (int i = index; i < instanceData.Length - 1; i++)
                 {
                     Vector4 temp = instanceData[i + 1];
                     instanceData[i] = new Vector4(temp.X, temp.Y, temp.Z, temp.W);
                 }
                 lookup.Remove(instance);
+                positionData.Remove(instance);
+                rotationData.Remove(instance);
+                foreach (Guid key in turns.Keys)
+                {
+                    if (key != instance && lookup[key] > index)
+                    {
+                        lookup[key]--;
+                        RotateInstanceTo(turns[key], key);
+                    }
+                }
                 numInstances--;
             }
         }
