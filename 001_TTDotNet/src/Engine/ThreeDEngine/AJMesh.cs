@@ -175,6 +175,8 @@ namespace TTDotNet.Engine.ThreeDEngine
 
             Game.device.RenderState.ZBufferEnable = true;
 
+            // A reload replaces the mesh, so the old one is disposed first.
+            if (_mesh != null) _mesh.Dispose();
             try
             {
                 _mesh = Mesh.FromFile(_meshFile, MeshFlags.SystemMemory | MeshFlags.Use32Bit, Game.device, out mtrl);
@@ -182,6 +184,7 @@ namespace TTDotNet.Engine.ThreeDEngine
             catch (Exception e)
             {
                 MessageBox.Show("Error Loading mesh: \n " + e.Message);
+                throw;
             }
 
             // Materials and textures load only the first time; reloads keep the existing arrays.
@@ -291,9 +294,17 @@ namespace TTDotNet.Engine.ThreeDEngine
             if (range.Length > 0)
             {
                 VertexElement[] decl = ShaderInstancingVertex.Declaration;
+                // A reload replaces the declaration and the buffers, so the old ones are disposed
+                // first.
+                if (instanceDeclaration != null) instanceDeclaration.Dispose();
                 instanceDeclaration = new VertexDeclaration(Game.device, decl);
                 int iData = 0;
                 int iIndex = 0;
+                for (int b = 0; batchIndexBuffer != null && b < batchIndexBuffer.Length; b++)
+                {
+                    batchIndexBuffer[b].Dispose();
+                    batchVertexBuffer[b].Dispose();
+                }
                 batchIndexBuffer = new IndexBuffer[range.Length];
                 batchVertexBuffer = new VertexBuffer[range.Length];
                 int j = 0;
@@ -484,8 +495,8 @@ namespace TTDotNet.Engine.ThreeDEngine
         }
 
         /// <summary>
-        /// The ray is moved into each copy's local space with its inverse world matrix; the first
-        /// hit in dictionary order wins, not the nearest.
+        /// The ray is moved into each copy's local space with its inverse world matrix; the nearest
+        /// hit wins, and intInf is that hit's.
         /// </summary>
         public override PickData Pick(Vector3 rayStart, Vector3 rayDirection, AJCamera camera,
                            out IntersectInformation intInf)
@@ -493,6 +504,7 @@ namespace TTDotNet.Engine.ThreeDEngine
             Guid[] keys = new Guid[positionData.Keys.Count];
             positionData.Keys.CopyTo(keys, 0);
             bool ret = false;
+            Guid nearest = Guid.Empty;
             intInf = new IntersectInformation();
             foreach (Guid guid in keys)
             {
@@ -508,16 +520,18 @@ namespace TTDotNet.Engine.ThreeDEngine
                 // Renormalised because the inverse transform may scale the direction.
                 tRayDirection.Normalize();
 
-                ret = _mesh.Intersect(tRayStart, tRayDirection, out intInf);
-
-                if (ret == true)
+                IntersectInformation hit;
+                // Rotation and translation keep lengths, so local distances compare as world ones.
+                if (_mesh.Intersect(tRayStart, tRayDirection, out hit) && (ret == false || hit.Dist < intInf.Dist))
                 {
-                    return new PickData(guid, true);
+                    ret = true;
+                    intInf = hit;
+                    nearest = guid;
                 }
 
             }
 
-            return new PickData(Guid.Empty, false);
+            return new PickData(nearest, ret);
 
         }
 

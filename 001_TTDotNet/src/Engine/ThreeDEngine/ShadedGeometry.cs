@@ -38,7 +38,7 @@ namespace TTDotNet.Engine.ThreeDEngine
         
             // The buffer is created in Pool.Default, so it is lost on device reset and only
             // rebuilt if this object is constructed again.
-            vertexBuffer = new VertexBuffer(typeof(AJVertex), 6, Game.device, 0, VertexFormats.Position | VertexFormats.Normal, Pool.Default);
+            vertexBuffer = new VertexBuffer(typeof(AJVertex), 6, Game.device, 0, VertexFormats.Position | VertexFormats.Texture1, Pool.Default);
             vertexBuffer.SetData(vertices, 0, LockFlags.None);
 
             // The declaration is position at byte 0 then a float2 UV at byte 12, which must match
