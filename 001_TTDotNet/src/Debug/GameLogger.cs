@@ -39,9 +39,8 @@ namespace TTDotNet.Debug
         /// </summary>
         private void SetupLogFile()
         {
-            // "hh" is the 12-hour clock with no AM/PM, so sessions twelve hours apart can share a
-            // name, and File.Create then overwrites the older file.
-            path = "./TT3D GameLog - " + Environment.UserName + " - " + DateTime.Now.ToString("yyyyMMdd-hhmmss") + ".log";
+            // "HH" is the 24-hour clock, so sessions twelve hours apart get different names.
+            path = "./TT3D GameLog - " + Environment.UserName + " - " + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".log";
             fs = File.Create(path);
             sw = new StreamWriter(fs);
         }
@@ -52,7 +51,7 @@ namespace TTDotNet.Debug
         /// <param name="e">Last thrown exception to contain information from</param>
         private void CreateCrashReport(Exception e)
         {
-            path = "./TT3D Crash Report - " + Environment.UserName + " - " + DateTime.Now.ToString("yyyyMMdd-hhmmss") + ".log";
+            path = "./TT3D Crash Report - " + Environment.UserName + " - " + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".log";
             fs = File.Create(path);
             sw = new StreamWriter(fs);
 

@@ -41,6 +41,7 @@ namespace TTDotNet.Engine.GUI
 
             System.Drawing.Font tempFont = new System.Drawing.Font( fontName, fontSize );
             _font = new Microsoft.DirectX.Direct3D.Font( Game.device, tempFont );
+            tempFont.Dispose();
 
             this.SetSize( screenRect.Width, screenRect.Height );
         }

@@ -412,6 +412,7 @@ namespace TTDotNet.Engine.GUI
                 if(this._font != null) this._font.Dispose();
                 System.Drawing.Font newFont = new System.Drawing.Font(this._fontName, this._fontSize);
                 this._font = new Microsoft.DirectX.Direct3D.Font(Game.device, newFont);
+                newFont.Dispose();
 
                 this.spriteTransform = Microsoft.DirectX.Matrix.Scaling(this.widthScale, this.heightScale, 1.0f);
             }

@@ -64,10 +64,6 @@ namespace TTDotNet.Engine.Terrain
                     return;
                 }
 
-				// Set before the parity check below, so a strip can be valid yet empty when that
-				// check returns early.
-				valid = true;
-
 				Axis moveAxis = Axis.X;
                 int moveBy = 0;
 
@@ -106,6 +102,9 @@ namespace TTDotNet.Engine.Terrain
                         !(((int)change + (int)finish.rotType) % 2 == 1)))
                         return;
                 }
+
+				// Set only once the parity check above has passed, so a valid strip is never empty.
+				valid = true;
 
                 // A dummy sector at (-1, -1) guarantees the loop runs at least once, even when
                 // start equals finish.

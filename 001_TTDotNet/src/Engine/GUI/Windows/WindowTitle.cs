@@ -44,6 +44,7 @@ namespace TTDotNet.Engine.GUI.Windows
         {
             System.Drawing.Font sysfont = new System.Drawing.Font("Tahoma", 12.0f);
             font = new Microsoft.DirectX.Direct3D.Font(Game.device, sysfont);
+            sysfont.Dispose();
         }
         private void InitializeSprite()
         {

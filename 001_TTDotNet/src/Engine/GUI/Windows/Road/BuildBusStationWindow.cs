@@ -18,9 +18,9 @@ namespace TTDotNet.Engine.GUI.Windows.Road
         private int border = 2;
 		public BuildBusStationWindow(PointF screenLocation)
         {
-            // With bSize 96, cSize 24 and border 2 the window is 198 wide and 318 tall, leaving
+            // With bSize 96, cSize 24 and border 2 the window is 198 wide and 222 tall, leaving
             // room for a 2x2 grid of buttons under the title row.
-            int width = 2 * bSize + 3 * border, height = cSize + 3 * bSize + 3 * border;
+            int width = 2 * bSize + 3 * border, height = cSize + 2 * bSize + 3 * border;
             SetScreenRectangle(new RectangleF(screenLocation, new SizeF(width, height)));
 
             int j = 0;
