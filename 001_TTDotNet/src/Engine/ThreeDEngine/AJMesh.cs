@@ -175,6 +175,8 @@ namespace TTDotNet.Engine.ThreeDEngine
 
             Game.device.RenderState.ZBufferEnable = true;
 
+            // A reload replaces the mesh, so the old one is disposed first.
+            if (_mesh != null) _mesh.Dispose();
             try
             {
                 _mesh = Mesh.FromFile(_meshFile, MeshFlags.SystemMemory | MeshFlags.Use32Bit, Game.device, out mtrl);
@@ -182,6 +184,7 @@ namespace TTDotNet.Engine.ThreeDEngine
             catch (Exception e)
             {
                 MessageBox.Show("Error Loading mesh: \n " + e.Message);
+                throw;
             }
 
             // Materials and textures load only the first time; reloads keep the existing arrays.
@@ -291,9 +294,17 @@ namespace TTDotNet.Engine.ThreeDEngine
             if (range.Length > 0)
             {
                 VertexElement[] decl = ShaderInstancingVertex.Declaration;
+                // A reload replaces the declaration and the buffers, so the old ones are disposed
+                // first.
+                if (instanceDeclaration != null) instanceDeclaration.Dispose();
                 instanceDeclaration = new VertexDeclaration(Game.device, decl);
                 int iData = 0;
                 int iIndex = 0;
+                for (int b = 0; batchIndexBuffer != null && b < batchIndexBuffer.Length; b++)
+                {
+                    batchIndexBuffer[b].Dispose();
+                    batchVertexBuffer[b].Dispose();
+                }
                 batchIndexBuffer = new IndexBuffer[range.Length];
                 batchVertexBuffer = new VertexBuffer[range.Length];
                 int j = 0;
@@ -342,9 +353,9 @@ namespace TTDotNet.Engine.ThreeDEngine
                     _mesh.UnlockVertexBuffer();
 
                     IndexBuffer oldIB = _mesh.IndexBuffer;
-                    // Each range's indices are read from the start of the index buffer, not from
-                    // the range's own start.
-                    int[] oldIndices = (int[])oldIB.Lock(0, typeof(int), LockFlags.ReadOnly, a.FaceCount * 3);
+                    // Each range's indices are read from the range's own first face; the offset is
+                    // in bytes.
+                    int[] oldIndices = (int[])oldIB.Lock(a.FaceStart * 3 * sizeof(int), typeof(int), LockFlags.ReadOnly, a.FaceCount * 3);
                     int[] newIndices = new int[batchSize * a.FaceCount * 3];
 
                     //arrange indices
@@ -353,9 +364,10 @@ namespace TTDotNet.Engine.ThreeDEngine
                         for (int k = iIndex; k < iIndex + a.FaceCount * 3; k++)
                         {
                             iFace = i * (a.FaceCount * 3) + (k - iIndex);
-                            // Copy i's indices are shifted by i * VertexCount, so they point into
-                            // copy i's vertices.
-                            newIndices[iFace] = oldIndices[k - iIndex] + i * a.VertexCount;
+                            // Mesh indices count from the mesh's first vertex, this buffer's from
+                            // the range's, so VertexStart is taken off; copy i's indices are then
+                            // shifted by i * VertexCount, so they point into copy i's vertices.
+                            newIndices[iFace] = oldIndices[k - iIndex] - a.VertexStart + i * a.VertexCount;
                         }
                     }
                     iIndex += a.FaceCount * 3;
@@ -447,27 +459,44 @@ namespace TTDotNet.Engine.ThreeDEngine
         }
 
         /// <summary>
-        /// Later slots are shifted down one, but lookup entries for the shifted copies are not
-        /// renumbered, and positionData and rotationData keep the removed id.
+        /// Later slots are shifted down one and their lookup entries renumbered, and the removed id
+        /// leaves positionData and rotationData. Rotations are baked into each slot's vertices, so
+        /// copies from the removed slot on are turned back to zero before the shift and turned
+        /// again in their new slots after it, which also leaves the freed last slot unturned.
         /// </summary>
         public void RemoveInstance(Guid instance)
         {
             if (lookup.ContainsKey(instance))
             {
                 int index = lookup[instance];
+                Dictionary<Guid, Vector3> turns = new Dictionary<Guid, Vector3>(rotationData);
+                foreach (Guid key in turns.Keys)
+                {
+                    if (lookup[key] >= index) RotateInstanceTo(new Vector3(), key);
+                }
                 for (int i = index; i < instanceData.Length - 1; i++)
                 {
                     Vector4 temp = instanceData[i + 1];
                     instanceData[i] = new Vector4(temp.X, temp.Y, temp.Z, temp.W);
                 }
                 lookup.Remove(instance);
+                positionData.Remove(instance);
+                rotationData.Remove(instance);
+                foreach (Guid key in turns.Keys)
+                {
+                    if (key != instance && lookup[key] > index)
+                    {
+                        lookup[key]--;
+                        RotateInstanceTo(turns[key], key);
+                    }
+                }
                 numInstances--;
             }
         }
 
         /// <summary>
-        /// The ray is moved into each copy's local space with its inverse world matrix; the first
-        /// hit in dictionary order wins, not the nearest.
+        /// The ray is moved into each copy's local space with its inverse world matrix; the nearest
+        /// hit wins, and intInf is that hit's.
         /// </summary>
         public override PickData Pick(Vector3 rayStart, Vector3 rayDirection, AJCamera camera,
                            out IntersectInformation intInf)
@@ -475,6 +504,7 @@ namespace TTDotNet.Engine.ThreeDEngine
             Guid[] keys = new Guid[positionData.Keys.Count];
             positionData.Keys.CopyTo(keys, 0);
             bool ret = false;
+            Guid nearest = Guid.Empty;
             intInf = new IntersectInformation();
             foreach (Guid guid in keys)
             {
@@ -490,16 +520,18 @@ namespace TTDotNet.Engine.ThreeDEngine
                 // Renormalised because the inverse transform may scale the direction.
                 tRayDirection.Normalize();
 
-                ret = _mesh.Intersect(tRayStart, tRayDirection, out intInf);
-
-                if (ret == true)
+                IntersectInformation hit;
+                // Rotation and translation keep lengths, so local distances compare as world ones.
+                if (_mesh.Intersect(tRayStart, tRayDirection, out hit) && (ret == false || hit.Dist < intInf.Dist))
                 {
-                    return new PickData(guid, true);
+                    ret = true;
+                    intInf = hit;
+                    nearest = guid;
                 }
 
             }
 
-            return new PickData(Guid.Empty, false);
+            return new PickData(nearest, ret);
 
         }
 
