@@ -10,6 +10,7 @@ using TTDotNet.Engine.GUI.Windows.Info;
 using TTDotNet.Engine.Stations;
 using TTDotNet.Engine.Stations.Depot;
 using TTDotNet.Engine.Terrain;
+using TTDotNet.Engine.ThreeDEngine;
 using TTDotNet.Util;
 using Xunit;
 
@@ -34,7 +35,7 @@ namespace TTDotNet.Tests
             return game;
         }
 
-        static IList OpenWindows()
+        internal static IList OpenWindows()
         {
             return (IList)typeof(GUIManager).GetField("gameWindows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.newGUI);
         }
@@ -100,6 +101,28 @@ namespace TTDotNet.Tests
                 game.Click(Lower);
                 game.Click(corner);
                 Assert.Equal(0, Game.gameWorld.Map.GetCornerHeight(14, 9));
+
+                // An edit that is cancelled puts back the height from before its first change.
+                Game.gameWorld.Map.EditLand(new CornerHeight(14, 9, 2));
+                Game.gameWorld.Map.EditLand(new CornerHeight(14, 9, 4));
+                Game.gameWorld.Map.CancelEdit();
+                Assert.Equal(0, Game.gameWorld.Map.GetCornerHeight(14, 9));
+            }
+        }
+
+        [Fact]
+        public void SideNearARaisedCornerIsPickedOnTheSlope()
+        {
+            using (PlayedGame game = PlayedGame.Start(32))
+            {
+                // Corner (11, 6) of tile (10, 6) raised to 4 stands at (10.5, 1, 5.5). A point of
+                // the +X side's triangle, most of the way to that corner:
+                Game.gameWorld.Map.EditLand(new CornerHeight(11, 6, 4));
+                Game.gameWorld.Map.UpdateLand();
+                float centre = Game.gameWorld.Map.GetTileHeight(10, 6) / 4f;
+                GridPickData data = game.Pick(game.ScreenOf(0.2f * 10 + 0.8f * 10.5f, 0.2f * centre + 0.7f, 0.2f * 6 + 0.1f * 6.5f + 0.7f * 5.5f));
+                Assert.Equal(new Coordinate(10, 6), data.Coord);
+                Assert.Equal(RotateType.Ninety, data.TileSide);
             }
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using Microsoft.DirectX;
 using TTDotNet.Engine;
+using TTDotNet.Engine.ThreeDEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -41,17 +42,17 @@ namespace TTDotNet.Tests
             Frames(1);
         }
 
-        public void Press(Point p)
+        public void Press(Point p, MouseButtons button = MouseButtons.Left)
         {
             MoveTo(p);
-            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+            OnMouseDown(new MouseEventArgs(button, 1, p.X, p.Y, 0));
             Frames(1);
         }
 
-        public void Release(Point p)
+        public void Release(Point p, MouseButtons button = MouseButtons.Left)
         {
             MoveTo(p);
-            OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+            OnMouseUp(new MouseEventArgs(button, 1, p.X, p.Y, 0));
             Frames(1);
         }
 
@@ -67,6 +68,14 @@ namespace TTDotNet.Tests
             OnKeyDown(new KeyEventArgs(key));
             Frames(frames);
             OnKeyUp(new KeyEventArgs(key));
+        }
+
+        public AJCamera Camera { get { return myCamera; } }
+
+        /// <summary>What the game's own pick finds on the land under a point of the window.</summary>
+        public GridPickData Pick(Point p)
+        {
+            return gameWorld.Scene.PickGrid(p, myCamera);
         }
 
         /// <summary>Where the camera shows a point of the world, in window coordinates.</summary>

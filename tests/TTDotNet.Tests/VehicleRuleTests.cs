@@ -83,6 +83,30 @@ namespace TTDotNet.Tests
             }
         }
 
+        [Fact]
+        public void TheMineSplitsItsCoalEvenlyAndCoalIsDeliveredOnlyToThePowerStation()
+        {
+            using (PlayedGame game = PlayedGame.Start(16))
+            {
+                Company company = Game.gameWorld.GetCompany(Game.playerNumber);
+                Town town = Game.gameWorld.Towns[0];
+                town.AddNewIndustry(new Coordinate(10, 4), RotateType.Zero, IndustryType.Coal_Mine);
+                town.AddNewIndustry(new Coordinate(10, 9), RotateType.Zero, IndustryType.Power_Station);
+                // Station A sees only the mine; station B, between them, sees both.
+                Station a = new BusStation(company, "A", new Coordinate(10, 2), RotateType.Zero);
+                Station b = new BusStation(company, "B", new Coordinate(10, 7), RotateType.Zero);
+
+                town.Update(TimeSpan.FromDays(10));
+                Assert.Equal(150f / 31, a.GetAmountWaiting(CargoType.Coal), 3);
+                Assert.Equal(150f / 31, b.GetAmountWaiting(CargoType.Coal), 3);
+
+                // Coal unloaded at B goes to the power station, not back to the mine to be sent out again.
+                b.ReceiveCargoFromVehicle(new List<CargoPacket> { new CargoPacket(new CargoInfo(CargoType.Coal, 10), Game.gameWorld.CurrentDate, Game.gameWorld.Map.GetIndustryOnTile(10, 4)) });
+                town.Update(TimeSpan.Zero);
+                Assert.Equal(150f / 31, a.GetAmountWaiting(CargoType.Coal), 3);
+            }
+        }
+
         /// <summary>A road from tile (x, z) over length tiles along (dx, dz), as the road tool lays it.</summary>
         static void Road(DDDRoadNetwork roads, int x, int z, int dx, int dz, int length)
         {

@@ -1,14 +1,19 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 using System.Drawing;
 using System.Linq;
 using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 using TTDotNet.Engine;
 using TTDotNet.Engine.Companies;
 using TTDotNet.Engine.Create.Tools;
+using TTDotNet.Engine.GUI.Windows;
 using TTDotNet.Engine.Industries;
 using TTDotNet.Engine.Stations;
 using TTDotNet.Engine.Terrain;
+using TTDotNet.Engine.ThreeDEngine;
 using TTDotNet.Engine.Vehicles;
 using TTDotNet.Util;
 using Xunit;
@@ -57,6 +62,21 @@ namespace TTDotNet.Tests
 
                 // Each new row goes in above the selected first row, so B then A shows A, B.
                 Assert.Equal(new[] { a, b }, lorry.Orders.Select(o => o.DestinationStation));
+
+                // The resize handle dragged in past the window's smallest size leaves it at that size.
+                OrdersWindow window = ConstructionTests.OpenWindows().OfType<OrdersWindow>().Single();
+                SizeF smallest = window.Area.Size;
+                Drag(game, new Point(1176, 386), new Point(1076, 336));
+                Assert.Equal(smallest, window.Area.Size);
+
+                // With a second vehicle's orders window open, GoTo checked in the lorry's window
+                // gives the station picked to the lorry alone.
+                Vehicle other = new RoadVehicle("Other", RoadVehicle.VehicleInfos[2], Game.gameWorld.GetCompany(Game.playerNumber), new DateTime(), lorry.Location);
+                Game.newGUI.OpenNewWindow(new OrdersWindow(other, new PointF(700, 700)));
+                game.Click(new Point(932, 386));
+                game.Click(At(game, 11, 7));
+                Assert.Equal(3, lorry.Orders.Count());
+                Assert.Empty(other.Orders);
             }
         }
 
@@ -96,6 +116,16 @@ namespace TTDotNet.Tests
                 at = lorry.Location;
                 game.Frames(30);
                 Assert.Equal(at, lorry.Location);
+
+                // Turned where it stands, it is drawn turned.
+                lorry.RotateTo(new Vector3(0, 90, 0));
+                game.Frames(1);
+                VertexBuffer drawn = (VertexBuffer)typeof(AJMeshH).GetField("instanceRotationBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lorry.Mesh.Mesh);
+                using (BinaryReader rotation = new BinaryReader(drawn.Lock(0, 16, LockFlags.ReadOnly)))
+                {
+                    rotation.ReadSingle();
+                    Assert.Equal(Math.PI / 2, rotation.ReadSingle(), 4);
+                }
 
                 game.Click(StatusBar);
                 game.Frames(30);
