@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Microsoft.DirectX;
 using TTDotNet.Engine;
 using TTDotNet.Engine.Companies;
 using TTDotNet.Engine.Industries;
@@ -104,6 +105,30 @@ namespace TTDotNet.Tests
                 b.ReceiveCargoFromVehicle(new List<CargoPacket> { new CargoPacket(new CargoInfo(CargoType.Coal, 10), Game.gameWorld.CurrentDate, Game.gameWorld.Map.GetIndustryOnTile(10, 4)) });
                 town.Update(TimeSpan.Zero);
                 Assert.Equal(150f / 31, a.GetAmountWaiting(CargoType.Coal), 3);
+            }
+        }
+
+        [Fact]
+        public void ALorryTiltsTheSameWayOnASlopeWhicheverWayItDrivesAlongZ()
+        {
+            using (PlayedGame game = PlayedGame.Start(16))
+            {
+                // A road on x = 5 rising from height 0 at z = 4 to 4 at z = 6; halfway up, each
+                // lorry stands a little off the road's height of 2, below it going up and above
+                // it going down.
+                Func<int, int, float, float> tilt = (fromZ, toZ, y) =>
+                {
+                    RoadVehicle lorry = new RoadVehicle("Lorry", RoadVehicle.VehicleInfos[2], Game.gameWorld.GetCompany(Game.playerNumber), new DateTime(), new Vector3(5, y, 5));
+                    lorry.SetNewRoadPath(new RoadPath(new RoadNode(new DDDCoordinate(5, 0, fromZ), RotateType.Zero, RoadPathType.Road), RoadPathType.Road,
+                        new RoadNode(new DDDCoordinate(5, 0, toZ), RotateType.Zero, RoadPathType.Road),
+                        new List<Vector3> { new Vector3(5, (fromZ - 4) * 2, fromZ), new Vector3(5, (toZ - 4) * 2, toZ) }));
+                    lorry.DoMove(0.01f);
+                    return lorry.Rotation.X;
+                };
+
+                float up = tilt(4, 6, 0.25f);
+                Assert.NotEqual(0, up);
+                Assert.Equal(up, tilt(6, 4, 0.75f));
             }
         }
 
