@@ -63,17 +63,19 @@ namespace TTDotNet.Tests
                 // Each new row goes in above the selected first row, so B then A shows A, B.
                 Assert.Equal(new[] { a, b }, lorry.Orders.Select(o => o.DestinationStation));
 
-                // The resize handle dragged in past the window's smallest size leaves it at that size.
+                // Dragged 400 to the left, where the whole window shows, its resize handle is
+                // dragged in past the window's smallest size, which leaves it at that size.
                 OrdersWindow window = ConstructionTests.OpenWindows().OfType<OrdersWindow>().Single();
                 SizeF smallest = window.Area.Size;
-                Drag(game, new Point(1176, 386), new Point(1076, 336));
+                Drag(game, new Point(800, 214), new Point(400, 214));
+                Drag(game, new Point(776, 386), new Point(676, 336));
                 Assert.Equal(smallest, window.Area.Size);
 
                 // With a second vehicle's orders window open, GoTo checked in the lorry's window
                 // gives the station picked to the lorry alone.
                 Vehicle other = new RoadVehicle("Other", RoadVehicle.VehicleInfos[2], Game.gameWorld.GetCompany(Game.playerNumber), new DateTime(), lorry.Location);
                 Game.newGUI.OpenNewWindow(new OrdersWindow(other, new PointF(700, 700)));
-                game.Click(new Point(932, 386));
+                game.Click(new Point(532, 386));
                 game.Click(At(game, 11, 7));
                 Assert.Equal(3, lorry.Orders.Count());
                 Assert.Empty(other.Orders);
