@@ -294,8 +294,7 @@ namespace Microsoft.DirectX.Direct3D
             CancelEventArgs resizing = new CancelEventArgs();
             if (DeviceResizing != null) DeviceResizing(this, resizing);
             if (resizing.Cancel) return;
-            CreateBackBuffer(size);
-            if (DeviceReset != null) DeviceReset(this, EventArgs.Empty);
+            Reset(parameters);
         }
     }
 

@@ -64,9 +64,7 @@ namespace TTDotNet.Tests
             using (PlayedGame game = PlayedGame.Start(16))
             {
                 Company company = Game.gameWorld.GetCompany(Game.playerNumber);
-                Town town = Game.gameWorld.Towns[0];
-                town.AddNewIndustry(new Coordinate(10, 4), RotateType.Zero, IndustryType.Coal_Mine);
-                town.AddNewIndustry(new Coordinate(10, 9), RotateType.Zero, IndustryType.Power_Station);
+                Town town = MineAndPowerStation();
                 Station mine = new BusStation(company, "Mine", new Coordinate(10, 2), RotateType.Zero);
                 Station power = new BusStation(company, "Power", new Coordinate(10, 12), RotateType.Zero);
                 // Ten days of January: 30 a month makes 300 / 31 units, all sent to the mine's station.
@@ -90,9 +88,7 @@ namespace TTDotNet.Tests
             using (PlayedGame game = PlayedGame.Start(16))
             {
                 Company company = Game.gameWorld.GetCompany(Game.playerNumber);
-                Town town = Game.gameWorld.Towns[0];
-                town.AddNewIndustry(new Coordinate(10, 4), RotateType.Zero, IndustryType.Coal_Mine);
-                town.AddNewIndustry(new Coordinate(10, 9), RotateType.Zero, IndustryType.Power_Station);
+                Town town = MineAndPowerStation();
                 // Station A sees only the mine; station B, between them, sees both.
                 Station a = new BusStation(company, "A", new Coordinate(10, 2), RotateType.Zero);
                 Station b = new BusStation(company, "B", new Coordinate(10, 7), RotateType.Zero);
@@ -130,6 +126,15 @@ namespace TTDotNet.Tests
                 Assert.NotEqual(0, up);
                 Assert.Equal(up, tilt(6, 4, 0.75f));
             }
+        }
+
+        /// <summary>The first town with a coal mine at (10, 4) and a power station at (10, 9).</summary>
+        static Town MineAndPowerStation()
+        {
+            Town town = Game.gameWorld.Towns[0];
+            town.AddNewIndustry(new Coordinate(10, 4), RotateType.Zero, IndustryType.Coal_Mine);
+            town.AddNewIndustry(new Coordinate(10, 9), RotateType.Zero, IndustryType.Power_Station);
+            return town;
         }
 
         /// <summary>A road from tile (x, z) over length tiles along (dx, dz), as the road tool lays it.</summary>
