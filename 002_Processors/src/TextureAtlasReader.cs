@@ -15,14 +15,14 @@ namespace Processors
             TextureAtlas atlas = new TextureAtlas();
 
             // Textures are read as object values, and each one is cast to Texture2D below.
-            Dictionary<string, object> sd = input.ReadObject<Dictionary<string, object>>();
-            Dictionary<string, TextureCoordinate> ct = input.ReadObject<Dictionary<string, TextureCoordinate>>();
+            Dictionary<string, object> containers = input.ReadObject<Dictionary<string, object>>();
+            Dictionary<string, TextureCoordinate> coordinates = input.ReadObject<Dictionary<string, TextureCoordinate>>();
 
-            foreach (KeyValuePair<string, object> pair in sd) {
+            foreach (KeyValuePair<string, object> pair in containers) {
                 string key = pair.Key;
                 Microsoft.Xna.Framework.Graphics.Texture2D value = (Microsoft.Xna.Framework.Graphics.Texture2D)pair.Value;
                 // Throws KeyNotFoundException if a name has no coordinate entry.
-                atlas.AddSubTexture(key, value, ct[key]);
+                atlas.AddSubTexture(key, value, coordinates[key]);
             }
 
             return atlas;
