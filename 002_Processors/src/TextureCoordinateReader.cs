@@ -9,12 +9,10 @@ namespace Processors
             
             // C# evaluates arguments from left to right, so the four reads land in offset, offset,
             // width, height order, matching the writer.
-            TextureCoordinate rectangle = new TextureCoordinate(input.ReadSingle(),
-                                                                input.ReadSingle(),
-                                                                input.ReadSingle(),
-                                                                input.ReadSingle());
-            
-            return rectangle;
+            return new TextureCoordinate(input.ReadSingle(),
+                                         input.ReadSingle(),
+                                         input.ReadSingle(),
+                                         input.ReadSingle());
         }
     }
 }
