@@ -781,7 +781,7 @@ namespace TTXNA.src.Engine.Graphics
             vertices[xSector, zSector][vertexNum].Y = height;
             // Rounds the slot down to the start of its triangle, e.g. slot 11 gives triangle 9.
             // This gives flat shading: all three vertices get that triangle's face normal.
-            int triangle = ((int)(vertexNum / 3)) * 3;
+            int triangle = (vertexNum / 3) * 3;
 
             Vector3 side1 = vertices[xSector, zSector][triangle + 1].Position - vertices[xSector, zSector][triangle].Position;
             Vector3 side2 = vertices[xSector, zSector][triangle + 2].Position - vertices[xSector, zSector][triangle].Position;
