@@ -315,9 +315,7 @@ namespace TTXNA.src.Engine.Graphics
                     // quarter-length samples skip over. The dictionary keeps each tile only once.
                     if (currentStep.Y < MaxHeight(underMouse) + Math.Abs(step.Y) && currentStep.Y > MinHeight(underMouse) - Math.Abs(step.Y))
                     {
-                        List<Coordinate> coords = Coordinate.GetNeighbours(underMouse);
-
-                        foreach (Coordinate c in coords)
+                        foreach (Coordinate c in Coordinate.GetNeighbours(underMouse))
                         {
                             testedTiles[c] = true;
                         }

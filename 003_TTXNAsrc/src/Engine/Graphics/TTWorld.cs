@@ -49,10 +49,9 @@ namespace TTXNA.src.Engine.Graphics
                 logicObjects.Add(go);
                 if (go is Map)
                 {
-                    Map map = (Map)go;
                     // Each Map replaces the terrain field, but every terrain built is still kept
                     // in meshObjects.
-                    terrain = new TTTerrain(map);
+                    terrain = new TTTerrain((Map)go);
                     meshObjects.Add(terrain);
                 }
             }

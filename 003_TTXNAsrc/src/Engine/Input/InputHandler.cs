@@ -75,9 +75,7 @@ namespace TTXNA.src.Engine.Input
 			{
 				UpdateCamera(gameTime);
 
-				GridPickData gridPickData = HandlePicking(gameTime);
-
-				HandleToolbox(gridPickData);
+				HandleToolbox(HandlePicking(gameTime));
 			}
 		}
 
