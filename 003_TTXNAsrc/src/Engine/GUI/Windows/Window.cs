@@ -132,7 +132,7 @@ namespace TTXNA.src.Engine.GUI.Windows
 		public bool MouseHandler(MouseData mouse)
 		{
 			MouseData d = mouse;
-			Point q = mouse.CursorLocation;
+			Point cursor = mouse.CursorLocation;
 			bool AnyItemHasFocusHandledEvent = false;
 			if (Contains(mouse.CursorLocation))
 			{
@@ -140,7 +140,7 @@ namespace TTXNA.src.Engine.GUI.Windows
 				{
 					// Control coordinates are local to the window, e.g. cursor (150, 80) over a
 					// window at (100, 50) becomes (50, 30).
-					d.CursorLocation = new Point(q.X - (int)screenRectangle.X, q.Y - (int)screenRectangle.Y);
+					d.CursorLocation = new Point(cursor.X - (int)screenRectangle.X, cursor.Y - (int)screenRectangle.Y);
 					AnyItemHasFocusHandledEvent = c.MouseHandler(d) || AnyItemHasFocusHandledEvent;
 				}
 
@@ -152,7 +152,7 @@ namespace TTXNA.src.Engine.GUI.Windows
 				// handled.
 				foreach (Control c in windowControls.Values)
 				{
-					d.CursorLocation = new Point(q.X - (int)screenRectangle.X, q.Y - (int)screenRectangle.Y);
+					d.CursorLocation = new Point(cursor.X - (int)screenRectangle.X, cursor.Y - (int)screenRectangle.Y);
 					c.MouseHandler(d);
 				}
 			}
