@@ -99,8 +99,8 @@ namespace TTXNA.src.Engine.Input
 
 			if (TTXNAGame.graphicsWorld.TerrainMesh != null)
 			{
-				Ray p = CalculateCursorRay(position, game.Camera.Projection, game.Camera.View);
-				return TTXNAGame.graphicsWorld.TerrainMesh.Pick(p);
+				Ray ray = CalculateCursorRay(position, game.Camera.Projection, game.Camera.View);
+				return TTXNAGame.graphicsWorld.TerrainMesh.Pick(ray);
 			}
 
 			return new GridPickData(Coordinate.Invalid, Coordinate.Invalid, RotateType.Invalid);
