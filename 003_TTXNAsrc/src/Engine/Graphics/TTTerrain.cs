@@ -315,9 +315,7 @@ namespace TTXNA.src.Engine.Graphics
                     // quarter-length samples skip over. The dictionary keeps each tile only once.
                     if (currentStep.Y < MaxHeight(underMouse) + Math.Abs(step.Y) && currentStep.Y > MinHeight(underMouse) - Math.Abs(step.Y))
                     {
-                        List<Coordinate> coords = Coordinate.GetNeighbours(underMouse);
-
-                        foreach (Coordinate c in coords)
+                        foreach (Coordinate c in Coordinate.GetNeighbours(underMouse))
                         {
                             testedTiles[c] = true;
                         }
@@ -781,7 +779,7 @@ namespace TTXNA.src.Engine.Graphics
             vertices[xSector, zSector][vertexNum].Y = height;
             // Rounds the slot down to the start of its triangle, e.g. slot 11 gives triangle 9.
             // This gives flat shading: all three vertices get that triangle's face normal.
-            int triangle = ((int)(vertexNum / 3)) * 3;
+            int triangle = (vertexNum / 3) * 3;
 
             Vector3 side1 = vertices[xSector, zSector][triangle + 1].Position - vertices[xSector, zSector][triangle].Position;
             Vector3 side2 = vertices[xSector, zSector][triangle + 2].Position - vertices[xSector, zSector][triangle].Position;
