@@ -74,13 +74,13 @@ namespace TTDotNet.Engine.Networks
         static public bool IsBetween( DDDCoordinate start,
             DDDCoordinate finish, DDDCoordinate coord )
         {
-            MsDxVector guide = new MsDxVector( start.X, start.Y, start.Z );
-            MsDxVector finish2 = new MsDxVector( finish.X, finish.Y, finish.Z );
+            MsDxVector origin = new MsDxVector( start.X, start.Y, start.Z );
+            MsDxVector dest = new MsDxVector( finish.X, finish.Y, finish.Z );
             MsDxVector test = new MsDxVector( coord.X, coord.Y, coord.Z );
 
             // These normalized vectors are not used by the test below.
-            MsDxVector startToTest = MsDxVector.Normalize( MsDxVector.Subtract( test, guide ) );
-            MsDxVector startToDest = MsDxVector.Normalize( MsDxVector.Subtract( finish2, guide ) );
+            MsDxVector startToTest = MsDxVector.Normalize( MsDxVector.Subtract( test, origin ) );
+            MsDxVector startToDest = MsDxVector.Normalize( MsDxVector.Subtract( dest, origin ) );
 
             // A product of at most zero means coord lies between the two ends on that axis, ends
             // included. For example, X = 5 between 3 and 8 gives (2)(-3) = -6.
