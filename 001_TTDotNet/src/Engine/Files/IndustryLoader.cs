@@ -37,10 +37,10 @@ namespace TTDotNet.Engine.Files
                 {
                     // Name and Type are read before ReadStartElement, because the attributes are
                     // lost once the reader moves inside the element.
-                    IndustryInfo ondustryInfo = new IndustryInfo(reader.GetAttribute("Name"));
+                    IndustryInfo industryInfo = new IndustryInfo(reader.GetAttribute("Name"));
                     // Enum.Parse throws if Type is missing or names no IndustryType member, and
                     // the catch below then ends the process.
-                    IndustryType ondustryType = (IndustryType)Enum.Parse(typeof(IndustryType), reader.GetAttribute("Type"));
+                    IndustryType industryType = (IndustryType)Enum.Parse(typeof(IndustryType), reader.GetAttribute("Type"));
 
                     reader.ReadStartElement("Industry");
 
@@ -52,7 +52,7 @@ namespace TTDotNet.Engine.Files
                     while (reader.Name.Equals("Cargo"))
                     {
                         CargoType cargoType = (CargoType)Enum.Parse(typeof(CargoType), reader.GetAttribute("Name"));
-                        ondustryInfo.AddProducingCargo(cargoType);
+                        industryInfo.AddProducingCargo(cargoType);
                         reader.ReadStartElement("Cargo");
                     }
                     reader.ReadEndElement();
@@ -61,7 +61,7 @@ namespace TTDotNet.Engine.Files
                     while (reader.Name.Equals("Cargo"))
                     {
                         CargoType cargoType = (CargoType)Enum.Parse(typeof(CargoType), reader.GetAttribute("Name"));
-                        ondustryInfo.AddAcceptingCargo(cargoType);
+                        industryInfo.AddAcceptingCargo(cargoType);
                         reader.ReadStartElement("Cargo");
                     }
                     reader.ReadEndElement();
@@ -80,14 +80,14 @@ namespace TTDotNet.Engine.Files
                             occupy[i] = occupyString.Substring(i, 1).Equals("1");
 
                         BuildingInfo building = new BuildingInfo(path, new Size(width, length), occupy);
-                        ondustryInfo.AddBuildingInfo(building);
+                        industryInfo.AddBuildingInfo(building);
                         reader.ReadStartElement("Mesh");
                     }
                     reader.ReadEndElement();
                     // The first call closes Meshes and the second closes the Industry element.
                     reader.ReadEndElement();
 
-                    industries[ondustryType] = ondustryInfo;
+                    industries[industryType] = industryInfo;
                 }
             }
             catch (Exception e)
