@@ -20,14 +20,14 @@ namespace TTDotNet.Engine
         /// <summary>
         /// Tiles the building covers, set by subclasses through SetBuildingArea.
         /// </summary>
-        protected List<Coordinate> af;
+        protected List<Coordinate> buildingArea;
 
         public Building(Vector3 location) : base(location)
         { }
 
         protected void SetBuildingArea(List<Coordinate> area)
         {
-            af = area;
+            buildingArea = area;
         }
 
         //////////////////////////////////////////////////////

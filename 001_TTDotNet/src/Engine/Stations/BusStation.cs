@@ -34,7 +34,7 @@ namespace TTDotNet.Engine.Stations
         {
             Coordinate cSearch = new Coordinate();
 
-            foreach (Coordinate coord in af)
+            foreach (Coordinate coord in buildingArea)
             {
                 for (int z = coord.Z - catchmentArea; z <= coord.Z + catchmentArea; z++)
                 {
