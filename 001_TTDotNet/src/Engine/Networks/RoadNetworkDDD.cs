@@ -258,8 +258,8 @@ namespace TTDotNet.Engine.Networks
         /// </summary>
         private void RemovePathsToFrom(DDDCoordinate coord) //Messy
         {
-            List<RoadPath> pty = paths[nodes[coord]];
-            foreach (RoadPath r in pty)
+            List<RoadPath> outgoing = paths[nodes[coord]];
+            foreach (RoadPath r in outgoing)
             {
                 List<RoadPath> extend = paths[nodes[r.Destination.Coordinate]];
                 foreach (RoadPath e in extend)
@@ -623,11 +623,11 @@ namespace TTDotNet.Engine.Networks
         {
             DDDCoordinate coord = source.Coordinate;
             List<RoadPath> roadPaths = new List<RoadPath>();
-            RoadNode x = null;
-            if (nodes.ContainsKey(coord)) x = nodes[coord];
-            if (x != null && paths.ContainsKey(x))
+            RoadNode roadNode = null;
+            if (nodes.ContainsKey(coord)) roadNode = nodes[coord];
+            if (roadNode != null && paths.ContainsKey(roadNode))
             {
-                roadPaths = paths[x];
+                roadPaths = paths[roadNode];
             }
             List<AStarNode> descendants = new List<AStarNode>();
             foreach (RoadPath p in roadPaths)
