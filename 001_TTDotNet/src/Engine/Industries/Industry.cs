@@ -122,7 +122,7 @@ namespace TTDotNet.Engine.Industries
             // Throws when the cargo is neither produced nor accepted here.
             cargoInStorage[packet.CargoType] += packet.CargoAmount;
             // Value is a flat 200 per unit, e.g. 12 units pay 2400.
-            return (decimal)(float)packet.CargoAmount * 200;
+            return (decimal)packet.CargoAmount * 200;
         }
 
         /// <summary>
