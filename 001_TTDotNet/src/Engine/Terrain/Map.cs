@@ -46,17 +46,15 @@ namespace TTDotNet.Engine.Terrain
 
             //Generating map
 
-            int current;
             // The inner variable runs along the first array dimension, so the corner is built as
             // (z, x) here.
             for (int x = 0; x < zLength + 1; x++)
             {
                 for (int z = 0; z < xLength + 1; z++)
                 {
-                    current = 0;
                     // Every corner passes through EditLand, so all of them stay queued in toUpdate
                     // until UpdateLand or CancelEdit is called.
-                    EditLand(new CornerHeight(z, x, current));
+                    EditLand(new CornerHeight(z, x, 0));
                 }
             }
 
