@@ -81,7 +81,7 @@ namespace TTDotNet.Engine
             // Mesh height is the tile's maximum height divided by 4, the same scale GameObject
             // uses for Y.
             InstancedMesh newMesh = Game.meshManager.CreateMesh(buildingInfo.MeshPath,
-                new Vector3(x, (float)Game.gameWorld.Map.GetTileMaxHeight(coord.X, coord.Z)/  4.0f, z), rot,
+                new Vector3(x, (float)Game.gameWorld.Map.GetTileMaxHeight(coord.X, coord.Z)/  Game.heightScale, z), rot,
                 type);
 
             SetMesh(newMesh);

@@ -97,7 +97,7 @@ namespace TTDotNet.Engine
             {
                 // Y holds tile height divided by 4 (see Station's base call), so it is scaled
                 // back: a Y of 0.75 gives a height of 3.
-                return new DDDCoordinate((int) Math.Round(objectLocation.X), (int) Math.Round(objectLocation.Y * 4.0f), (int) Math.Round(objectLocation.Z));
+                return new DDDCoordinate((int) Math.Round(objectLocation.X), (int) Math.Round(objectLocation.Y * Game.heightScale), (int) Math.Round(objectLocation.Z));
             }
         }
     }

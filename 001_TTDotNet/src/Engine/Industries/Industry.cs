@@ -45,7 +45,7 @@ namespace TTDotNet.Engine.Industries
         /// four.
         /// </summary>
         public Industry(Coordinate coord, RotateType rotType, IndustryType type) 
-            : base(new Vector3(coord.X, Game.gameWorld.Map.GetTileMaxHeight(coord.X, coord.Z) / 4.0f, coord.Z))
+            : base(new Vector3(coord.X, Game.gameWorld.Map.GetTileMaxHeight(coord.X, coord.Z) / Game.heightScale, coord.Z))
         {
             this.industryType = type;
             productionPerMonth = new Dictionary<CargoType, int>();

@@ -59,7 +59,7 @@ namespace TTDotNet.Engine.Stations
         }
 
         public Station(string name, Companies.Company company, Coordinate coord, RotateType rotType, StationType type)
-            : base(new Vector3(coord.X, (float)Game.gameWorld.Map.GetTileMaxHeight(coord.X, coord.Z) / 4.0f, coord.Z))
+            : base(new Vector3(coord.X, (float)Game.gameWorld.Map.GetTileMaxHeight(coord.X, coord.Z) / Game.heightScale, coord.Z))
         {
             this.stationType = type;
             this.companyOwnedBy = company;

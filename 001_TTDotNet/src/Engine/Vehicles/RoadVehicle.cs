@@ -86,7 +86,7 @@ namespace TTDotNet.Engine.Vehicles
                     z *= -1;
 
                 // Heights are held at four times the Location.Y scale, so Y 0.5 is compared as 2.
-                y = Location.Y * 4;
+                y = Location.Y * Game.heightScale;
                 float pathHeight = following.GetPathHeightAt(Location.X, Location.Z);
 
                 if (x > 0)
@@ -159,7 +159,7 @@ namespace TTDotNet.Engine.Vehicles
 
                 // With no known height the vehicle keeps its current Y.
                 if (pathHeight != -1)
-                    loc.Y = pathHeight / 4;
+                    loc.Y = pathHeight / Game.heightScale;
 
                 loc.Z = z;
 
