@@ -246,7 +246,7 @@ namespace TTDotNet.Engine.ThreeDEngine
                 {
                     // Pool.Default buffers are lost when the Direct3D device is reset.
                     // ReloadResources recreates them from the CPU-side sectorIndices.
-                    gridIndexBuffer[x, y] = new IndexBuffer(typeof(int), 3072, Game.device,
+                    gridIndexBuffer[x, y] = new IndexBuffer(typeof(int), allTilesIndices, Game.device,
                         Usage.WriteOnly, Pool.Default);
                 }
             }
