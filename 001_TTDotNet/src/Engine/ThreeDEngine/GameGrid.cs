@@ -823,7 +823,7 @@ namespace TTDotNet.Engine.ThreeDEngine
 
                 int spaceToWrite = -1;
                 
-                // The old start must be read before line 744 replaces it, otherwise the old block
+                // The old start must be read before it is replaced below, otherwise the old block
                 // could not be found and cleared.
                 if (indexStarts.ContainsKey(tile))
                 {
