@@ -45,15 +45,15 @@ namespace TTDotNet.Engine.ThreeDEngine
         private Plane[] _frustumPlanes;
 
         /// <summary>
-        /// The aspect ratio is a / b, so a zero height gives an infinite aspect and an unusable
+        /// The aspect is width / height, so a zero height gives an infinite aspect and an unusable
         /// projection. followLookAt makes Update look from Position at LookAt (the vehicle camera);
         /// the free camera gets no Update calls, so the constructor builds its first view.
         /// </summary>
-        public AJCamera(float a, float b, bool followLookAt) {
-            width = a; height = b;
+        public AJCamera(float width, float height, bool followLookAt) {
+            this.width = width; this.height = height;
             _followLookAt = followLookAt;
             _viewMatrix = Matrix.Identity;
-            _projectionMatrix = Matrix.PerspectiveFovLH(_fieldOfView, a / b, _nearPlane, _farPlane);
+            _projectionMatrix = Matrix.PerspectiveFovLH(_fieldOfView, width / height, _nearPlane, _farPlane);
 
             // The map is made after the camera, so the first view stands over tile (2, 2), which
             // every map has, and looks down across the map towards the town at (10, 10).
