@@ -6,7 +6,7 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using System.Runtime.InteropServices;
 using TTDotNet.Engine.Terrain;
-using G = TTDotNet.Util.Coordinate;
+using Coordinate = TTDotNet.Util.Coordinate;
 using Rectangle = System.Drawing.Rectangle;
 using TTDotNet.Util;
 using System.Diagnostics;
@@ -601,7 +601,7 @@ namespace TTDotNet.Engine.ThreeDEngine
 
         public void UpdateHighlight(Tile tile, HighlightType type, RotateType rotType)
         {
-            G coord = tile.Coordinate;
+            Coordinate coord = tile.Coordinate;
 
             int xSector = tile.Coordinate.X / splitSize;
             int zSector = tile.Coordinate.Z / splitSize;
@@ -760,7 +760,7 @@ namespace TTDotNet.Engine.ThreeDEngine
 
         public void UpdateTile(Tile tile)
         {
-            G coord = tile.Coordinate;
+            Coordinate coord = tile.Coordinate;
 
             int xSector = tile.Coordinate.X / splitSize;
             int zSector = tile.Coordinate.Z / splitSize;
@@ -1107,18 +1107,18 @@ namespace TTDotNet.Engine.ThreeDEngine
 
             bool gridBefore = false;
             bool gridAfter = false;
-            G before = GetCoordFor(camera.Position.X, camera.Position.Z);
+            Coordinate before = GetCoordFor(camera.Position.X, camera.Position.Z);
             if (before.X != -1)
             {
                 gridBefore = true;
             }
 
-            Dictionary<G, bool> possibleTiles = new Dictionary<G, bool>();
+            Dictionary<Coordinate, bool> possibleTiles = new Dictionary<Coordinate, bool>();
             do
             {
                 direction.Multiply(1 / multiple);
                 cur += direction;
-                G coord = GetCoordFor(cur.X, cur.Z);
+                Coordinate coord = GetCoordFor(cur.X, cur.Z);
                 if (coord.X != -1 )
                 {
                     
@@ -1128,8 +1128,8 @@ namespace TTDotNet.Engine.ThreeDEngine
                     if (cur.Y < MaxHeight(coord) + Math.Abs(direction.Y) && 
                         cur.Y > MinHeight(coord) - Math.Abs(direction.Y))
                     {
-                        List<G> coords = G.GetNeighbours(coord);
-                        foreach (G neigh in coords)
+                        List<Coordinate> coords = Coordinate.GetNeighbours(coord);
+                        foreach (Coordinate neigh in coords)
                         {
                             possibleTiles[neigh] = true;
                         }
@@ -1156,14 +1156,14 @@ namespace TTDotNet.Engine.ThreeDEngine
                 cur.Y > Math.Abs(direction.Y) * -1 &&
                 cur.Y < 2000);
 
-            G bestTile = new G(-1, -1);
+            Coordinate bestTile = new Coordinate(-1, -1);
             IntersectInformation bestTileInfo = new IntersectInformation();
             bestTileInfo.Dist = float.MaxValue;
             int xSector = -1;
             int zSector = -1;
             // Every candidate is tested exactly against its four triangles, and the nearest hit
             // along the ray wins.
-            foreach (G tile in possibleTiles.Keys)
+            foreach (Coordinate tile in possibleTiles.Keys)
             {
                 xSector = tile.X / splitSize;
                 zSector = tile.Z / splitSize;
@@ -1214,7 +1214,7 @@ namespace TTDotNet.Engine.ThreeDEngine
                 }                
             }
 
-            G cornerCoord = G.Invalid;
+            Coordinate cornerCoord = Coordinate.Invalid;
             RotateType rotType = RotateType.Invalid;
             // Corner and side are only worked out when a tile was hit. Otherwise both stay
             // invalid.
@@ -1228,7 +1228,7 @@ namespace TTDotNet.Engine.ThreeDEngine
             return new GridPickData(bestTile, cornerCoord, rotType);
         }
 
-        private G PickCorner(G tile, Vector3 rayStart, Vector3 rayDirection, AJCamera camera)
+        private Coordinate PickCorner(Coordinate tile, Vector3 rayStart, Vector3 rayDirection, AJCamera camera)
         {
             IntersectInformation finish;
             Pick(rayStart, rayDirection, camera, out finish);
@@ -1299,29 +1299,29 @@ namespace TTDotNet.Engine.ThreeDEngine
                 // corner.
                 if (endIndex < 0)
                 {
-                    return G.Invalid;
+                    return Coordinate.Invalid;
                 }
                 else if (endIndex < 2)
                 {
-                    return new G(tile.X + 1, tile.Z + 1);
+                    return new Coordinate(tile.X + 1, tile.Z + 1);
                 }
                 else if (endIndex < 4)
                 {
-                    return new G(tile.X + 1, tile.Z);
+                    return new Coordinate(tile.X + 1, tile.Z);
                 }
                 else if (endIndex < 6)
                 {
-                    return new G(tile.X, tile.Z);
+                    return new Coordinate(tile.X, tile.Z);
                 }
                 else if (endIndex < 8)
                 {
-                    return new G(tile.X, tile.Z + 1);
+                    return new Coordinate(tile.X, tile.Z + 1);
                 }
             }
-            return G.Invalid;
+            return Coordinate.Invalid;
         }
 
-        public RotateType PickSide(G tile, Vector3 rayStart, Vector3 rayDirection, AJCamera camera)
+        public RotateType PickSide(Coordinate tile, Vector3 rayStart, Vector3 rayDirection, AJCamera camera)
         {
             IntersectInformation finish;
             Pick(rayStart, rayDirection, camera, out finish);
@@ -1402,9 +1402,9 @@ namespace TTDotNet.Engine.ThreeDEngine
             return RotateType.Invalid;
         }
 
-        private G GetCoordFor(float x, float z)
+        private Coordinate GetCoordFor(float x, float z)
         {
-            G coord = new G(-1, -1);
+            Coordinate coord = new Coordinate(-1, -1);
             // Tile i covers [i-0.5, i+0.5), so rounding finds it. For example, x=3.7 gives
             // floor(4.2) = 4. Anything outside the grid returns (-1,-1).
             if (x > -0.5 && z > -0.5 && x < gridWidth - 0.5 && z < gridLength - 0.5)
@@ -1425,7 +1425,7 @@ namespace TTDotNet.Engine.ThreeDEngine
         /// Uses the same neighbouring vertex indices as Pick, so the march's height window matches
         /// the triangles tested afterwards.
         /// </summary>
-        private float MaxHeight(G coord)
+        private float MaxHeight(Coordinate coord)
         {
             int xSector = coord.X / splitSize;
             int zSector = coord.Z / splitSize;
@@ -1443,7 +1443,7 @@ namespace TTDotNet.Engine.ThreeDEngine
             Math.Max(vertices[xSector, zSector][topRight].Y, vertices[xSector, zSector][botRight].Y));
         }
 
-        private float MinHeight(G coord)
+        private float MinHeight(Coordinate coord)
         {
             int xSector = coord.X / splitSize;
             int zSector = coord.Z / splitSize;
