@@ -407,10 +407,10 @@ namespace TTDotNet.Engine.ThreeDEngine
                 Game.device.SetStreamSource(0, _mesh.VertexBuffer, 0, _mesh.NumberBytesPerVertex);
 
                 Game.device.SetStreamSourceFrequency(1, (1 << 31) | 1);
-                Game.device.SetStreamSource(1, instancePositionBuffer, 0, 16);
+                Game.device.SetStreamSource(1, instancePositionBuffer, 0, vector4Size);
 
                 Game.device.SetStreamSourceFrequency(2, (1 << 31) | 1);
-                Game.device.SetStreamSource(2, instanceRotationBuffer, 0, 16);
+                Game.device.SetStreamSource(2, instanceRotationBuffer, 0, vector4Size);
 
                 Game.device.Indices = _mesh.IndexBuffer;
 
