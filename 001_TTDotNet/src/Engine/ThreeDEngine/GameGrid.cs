@@ -500,7 +500,7 @@ namespace TTDotNet.Engine.ThreeDEngine
         {
             // Stored heights are scaled down by 4 on the way into the mesh. Code that reads vertex
             // Y back, such as picking, works in this scaled unit.
-            vertices[xSector, zSector][vertNum].Y = height/4;
+            vertices[xSector, zSector][vertNum].Y = height/Game.heightScale;
 
             GraphicsStream dataStream;
 
