@@ -215,8 +215,8 @@ namespace TTDotNet.Engine.Create.Tools
                                     foreach (CornerHeight v in neighboursToChange)
                                     {
                                         int maxh = Math.Min(Math.Min(v.X, v.Z), Math.Min(tWidth - v.X, tLength - v.Z));
-                                        bool huh = CheckCanLandscape(v);
-                                        if (v.Height / 2 > maxh || !huh)
+                                        bool canLandscape = CheckCanLandscape(v);
+                                        if (v.Height / 2 > maxh || !canLandscape)
                                         {
                                             landscape = false;
                                             break;
