@@ -29,10 +29,10 @@ namespace TTDotNet.Engine.Create.Tools
         public override void MouseDown(Point mouseLocation, GridPickData data)
         {
             // Tile off the map gives no selection rather than an error.
-            Coordinate hchos = data.Coord.Clone();
+            Coordinate coord = data.Coord.Clone();
             try
             {
-                lastSelected = Game.gameWorld.Map.GetStationOnTile(hchos.X, hchos.Z);
+                lastSelected = Game.gameWorld.Map.GetStationOnTile(coord.X, coord.Z);
             }
             catch (CoordinateOutOfBoundsException)
             {
