@@ -140,7 +140,7 @@ namespace TTDotNet.Engine.GUI
                 }
                 Point offset = Point.Subtract(cursor, new Size((int)this._size.X, (int)this._size.Y));
                 
-                bool missClick = this.items[i].MouseHandler(offset, buttons, 0);
+                bool itemHit = this.items[i].MouseHandler(offset, buttons, 0);
             }
         }
 
@@ -158,8 +158,8 @@ namespace TTDotNet.Engine.GUI
                     return;
                 }
                 Point offset = Point.Subtract(cursor, new Size((int)this._size.X, (int)this._size.Y));
-                bool missClick = this.items[i].MouseHandler(offset, new bool[3], 0);
-                if (missClick && i != this.selectedItem)
+                bool itemHit = this.items[i].MouseHandler(offset, new bool[3], 0);
+                if (itemHit && i != this.selectedItem)
                 {
                     this.selectedItem = i;
                     if (this.OnSelectionChanged != null)
