@@ -45,11 +45,11 @@ namespace TTDotNet.Engine.GUI
             {
                 // Offset is the cursor movement since the last event. The touch point then follows
                 // the cursor, so each event applies only the new movement.
-                _xOffset = (int)(cursor.X - _touchDownPoint.X);
-                _yOffset = (int)(cursor.Y - _touchDownPoint.Y);
+                _xOffset = cursor.X - _touchDownPoint.X;
+                _yOffset = cursor.Y - _touchDownPoint.Y;
 
-                _touchDownPoint.X = (int)(_touchDownPoint.X + _xOffset);
-                _touchDownPoint.Y = (int)(_touchDownPoint.Y + _yOffset);
+                _touchDownPoint.X = _touchDownPoint.X + _xOffset;
+                _touchDownPoint.Y = _touchDownPoint.Y + _yOffset;
                 parentWindow.ResizeTo(parentWindow.Area.Width + _xOffset, parentWindow.Area.Height + _yOffset);
             }
         }
