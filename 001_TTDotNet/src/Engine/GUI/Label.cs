@@ -35,7 +35,7 @@ namespace TTDotNet.Engine.GUI
             textFormat = format;
 
             systemFont = new System.Drawing.Font(fontName, fontSize);
-            _font = new Microsoft.DirectX.Direct3D.Font(Game.device, (System.Drawing.Font)systemFont);
+            _font = new Microsoft.DirectX.Direct3D.Font(Game.device, systemFont);
             
             if(!_text.Equals(String.Empty))
                 _font.PreloadText(_text);

@@ -76,7 +76,7 @@ namespace TTDotNet.Engine.GUI
                 // E.g. 60 pixels of travel for 10 items with 4 shown gives 10 pixels per step.
                 float stepSize = bottom / ((float)numItems - (float)itemsShown);
                 float spaceToDrag = slider.Position.Y - slideChannel.Position.Y;
-                float numSteps = (float)spaceToDrag / stepSize;
+                float numSteps = spaceToDrag / stepSize;
 
                 return (int)Math.Round(numSteps);
             }
