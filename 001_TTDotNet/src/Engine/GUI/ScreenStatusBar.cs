@@ -54,13 +54,13 @@ namespace TTDotNet.Engine.GUI
                     Game.textureCacher.LoadTexture( "artwork/colours/ttdGrey.jpg" ), DrawTextFormat.Center );
 
             //company
-            windowControls[i++] = new Label( new RectangleF( new PointF( dateWidth+2, 0 ),
+            windowControls[i++] = new Label( new RectangleF( new PointF( dateWidth+border, 0 ),
                     new SizeF( centreWidth, height ) ), "",
                     14f, Color.White, "Arial",
                     Game.textureCacher.LoadTexture( "artwork/colours/ttdGrey.jpg" ), DrawTextFormat.Center );
 
             //money
-            windowControls[i++] = new Label( new RectangleF( new PointF( dateWidth + 2 + centreWidth + 2, 0 ),
+            windowControls[i++] = new Label( new RectangleF( new PointF( dateWidth + border + centreWidth + border, 0 ),
                     new SizeF( dateWidth, height ) ), "",
                     14f, Color.White, "Arial",
                     Game.textureCacher.LoadTexture( "artwork/colours/ttdGrey.jpg" ), DrawTextFormat.Center );
