@@ -78,8 +78,8 @@ namespace TTDotNet.Engine.GUI
         {
             //align to bottom centre and update the labels
             screenRectangle.X = Game.device.Viewport.Width/2 - screenRectangle.Width/2;
-            // 24 matches the bar height, so its bottom edge meets the bottom of the viewport.
-            screenRectangle.Y = Game.device.Viewport.Height - 24;
+            // Less the bar height, so its bottom edge meets the bottom of the viewport.
+            screenRectangle.Y = Game.device.Viewport.Height - height;
 
             // Indexes 1 to 3 are the date, company and money labels in the order SetupRoadConc
             // adds them.
