@@ -4,7 +4,6 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
 using System.Drawing;
-using MsDxVector = Microsoft.DirectX.Vector3;
 
 using TTDotNet.Engine.ThreeDEngine;
 
@@ -74,8 +73,8 @@ namespace TTDotNet.Engine.GUI
 
             Game.guiSprite.Transform = spriteTransform;
             Game.guiSprite.Draw( _currentBg.Texture, Rectangle.Empty,
-                            MsDxVector.Empty, MsDxVector.Add(_renderPosition,
-                            new MsDxVector( location.X / WidthScale,
+                            Vector3.Empty, Vector3.Add(_renderPosition,
+                            new Vector3( location.X / WidthScale,
                                 location.Y / HeightScale, 0 ) ), Color.White );
 
             if ( !_text.Equals( String.Empty ) )
