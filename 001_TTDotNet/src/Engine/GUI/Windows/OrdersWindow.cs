@@ -20,10 +20,10 @@ namespace TTDotNet.Engine.GUI.Windows
             : base()
         {
             vehc = vehicle;
-            int buttonWidth = 24, borderWidth = 2, buttonHeight = 64;
+            int buttonHeight = 24, borderWidth = 2, buttonWidth = 64;
             // The width fits the bottom row of buttons plus the resize handle: 7*64 + 24 + 9*2 =
             // 490 wide by 200 high.
-            this.MinimumSize = new SizeF(7 * buttonHeight + buttonWidth + 9 * borderWidth, 200);
+            this.MinimumSize = new SizeF(7 * buttonWidth + buttonHeight + 9 * borderWidth, 200);
 
             float width = this.MinimumSize.Width, height = this.MinimumSize.Height;
 
@@ -32,35 +32,35 @@ namespace TTDotNet.Engine.GUI.Windows
             int cnt = 0;
 
             windowControls[cnt++] = new Label(new RectangleF(new PointF(0, 0), new SizeF(width, height)), "", 1f, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/black.jpg"), Microsoft.DirectX.Direct3D.DrawTextFormat.Center | Microsoft.DirectX.Direct3D.DrawTextFormat.VerticalCenter);
-            windowControls[cnt++] = new CloseButton(new RectangleF(new PointF(borderWidth, borderWidth), new SizeF(buttonWidth, buttonWidth)), Game.textureCacher.LoadTexture("artwork/128/close.jpg"), Game.textureCacher.LoadTexture("artwork/128/closeDown.jpg"), this);
-            windowControls[cnt++] = new TitleBar(new RectangleF(new PointF(buttonWidth + 2 * borderWidth, borderWidth), new SizeF(width - (buttonWidth + 3 * borderWidth), buttonWidth)), vehc.Name, 15, System.Drawing.Color.White, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdOrange.jpg"), this);
-            // The height left after the title row and the button row, each buttonWidth tall plus
+            windowControls[cnt++] = new CloseButton(new RectangleF(new PointF(borderWidth, borderWidth), new SizeF(buttonHeight, buttonHeight)), Game.textureCacher.LoadTexture("artwork/128/close.jpg"), Game.textureCacher.LoadTexture("artwork/128/closeDown.jpg"), this);
+            windowControls[cnt++] = new TitleBar(new RectangleF(new PointF(buttonHeight + 2 * borderWidth, borderWidth), new SizeF(width - (buttonHeight + 3 * borderWidth), buttonHeight)), vehc.Name, 15, System.Drawing.Color.White, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdOrange.jpg"), this);
+            // The height left after the title row and the button row, each buttonHeight tall plus
             // borders: 200 - 48 - 8 = 144.
-            float listHeight = (height - 2 * buttonWidth - 4 * borderWidth);
+            float listHeight = (height - 2 * buttonHeight - 4 * borderWidth);
             // Each item is a fifth of the list height, so five rows show at the minimum size (28.8
             // each).
-            windowControls[cnt++] = new ListBox(new RectangleF(new PointF(borderWidth, buttonWidth + 2 * borderWidth), new SizeF(width - 2 * borderWidth, listHeight)), 24, "", 1, Color.Black, "Arial", listHeight / 5, Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"));
+            windowControls[cnt++] = new ListBox(new RectangleF(new PointF(borderWidth, buttonHeight + 2 * borderWidth), new SizeF(width - 2 * borderWidth, listHeight)), 24, "", 1, Color.Black, "Arial", listHeight / 5, Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"));
             // Update finds the list by this index, so controls must keep this insertion order.
             listboxNum = cnt - 1;
 
-            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(borderWidth, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Skip", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
-            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(2 * borderWidth + buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Delete", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(borderWidth, height - buttonHeight - borderWidth), new SizeF(buttonWidth, buttonHeight)), "Skip", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(2 * borderWidth + buttonWidth, height - buttonHeight - borderWidth), new SizeF(buttonWidth, buttonHeight)), "Delete", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
             windowControls[cnt - 1].Disabled = true;
-            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(3 * borderWidth + 2 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Non-Stop", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(3 * borderWidth + 2 * buttonWidth, height - buttonHeight - borderWidth), new SizeF(buttonWidth, buttonHeight)), "Non-Stop", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
             windowControls[cnt - 1].Disabled = true;
-            windowControls[cnt++] = new CheckBox(new RectangleF(new PointF(4 * borderWidth + 3 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "GoTo", 11, Color.Black, "Arial", false, Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new CheckBox(new RectangleF(new PointF(4 * borderWidth + 3 * buttonWidth, height - buttonHeight - borderWidth), new SizeF(buttonWidth, buttonHeight)), "GoTo", 11, Color.Black, "Arial", false, Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
             // Checking or unchecking GoTo switches station selection on or off for this window.
             windowControls[cnt - 1].OnControl += new Control.ControlDelegate(SelectGoToStation);
             // Update unchecks this box once a station has been added.
             gotoBox = cnt - 1;
-            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(5 * borderWidth + 4 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Full Load", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(5 * borderWidth + 4 * buttonWidth, height - buttonHeight - borderWidth), new SizeF(buttonWidth, buttonHeight)), "Full Load", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
             windowControls[cnt - 1].Disabled = true;
-            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(6 * borderWidth + 5 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Unload", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(6 * borderWidth + 5 * buttonWidth, height - buttonHeight - borderWidth), new SizeF(buttonWidth, buttonHeight)), "Unload", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
             windowControls[cnt - 1].Disabled = true;
-            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(7 * borderWidth + 6 * buttonHeight, height - buttonWidth - borderWidth), new SizeF(buttonHeight, buttonWidth)), "Transfer", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
+            windowControls[cnt++] = new GameButton(new RectangleF(new PointF(7 * borderWidth + 6 * buttonWidth, height - buttonHeight - borderWidth), new SizeF(buttonWidth, buttonHeight)), "Transfer", 11, Color.Black, "Arial", Game.textureCacher.LoadTexture("artwork/colours/ttdGrey.jpg"), Game.textureCacher.LoadTexture("artwork/colours/yellow.jpg"));
             windowControls[cnt - 1].Disabled = true;
 
-            windowControls[cnt++] = new ResizeButton(new RectangleF(new PointF(width - buttonWidth - borderWidth, height - borderWidth - buttonWidth), new SizeF(buttonWidth, buttonWidth)), Game.textureCacher.LoadTexture("artwork/128/resize_handle.jpg"), Game.textureCacher.LoadTexture("artwork/128/resize_handle_down.jpg"), this);
+            windowControls[cnt++] = new ResizeButton(new RectangleF(new PointF(width - buttonHeight - borderWidth, height - borderWidth - buttonHeight), new SizeF(buttonHeight, buttonHeight)), Game.textureCacher.LoadTexture("artwork/128/resize_handle.jpg"), Game.textureCacher.LoadTexture("artwork/128/resize_handle_down.jpg"), this);
 
             ListBox lb = windowControls[listboxNum] as ListBox;
             float itemHeight = lb.ItemHeight;
