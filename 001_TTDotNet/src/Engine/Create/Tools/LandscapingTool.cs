@@ -338,22 +338,22 @@ namespace TTDotNet.Engine.Create.Tools
             {
                 case Direction.NE:
                     v = new Vector3(x + 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NE) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NE) / Game.heightScale,
                                    z + 0.5f);
                     break;
                 case Direction.SE:
                     v = new Vector3(x + 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SE) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SE) / Game.heightScale,
                                    z - 0.5f);
                     break;
                 case Direction.SW:
                     v = new Vector3(x - 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SW) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SW) / Game.heightScale,
                                    z - 0.5f);
                     break;
                 case Direction.NW:
                     v = new Vector3(x - 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NW) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NW) / Game.heightScale,
                                    z + 0.5f);
                     break;
             }
