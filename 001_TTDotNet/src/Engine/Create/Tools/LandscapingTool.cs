@@ -215,8 +215,8 @@ namespace TTDotNet.Engine.Create.Tools
                                     foreach (CornerHeight v in neighboursToChange)
                                     {
                                         int maxh = Math.Min(Math.Min(v.X, v.Z), Math.Min(tWidth - v.X, tLength - v.Z));
-                                        bool huh = CheckCanLandscape(v);
-                                        if (v.Height / 2 > maxh || !huh)
+                                        bool canLandscape = CheckCanLandscape(v);
+                                        if (v.Height / 2 > maxh || !canLandscape)
                                         {
                                             landscape = false;
                                             break;
@@ -338,22 +338,22 @@ namespace TTDotNet.Engine.Create.Tools
             {
                 case Direction.NE:
                     v = new Vector3(x + 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NE) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NE) / Game.heightScale,
                                    z + 0.5f);
                     break;
                 case Direction.SE:
                     v = new Vector3(x + 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SE) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SE) / Game.heightScale,
                                    z - 0.5f);
                     break;
                 case Direction.SW:
                     v = new Vector3(x - 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SW) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.SW) / Game.heightScale,
                                    z - 0.5f);
                     break;
                 case Direction.NW:
                     v = new Vector3(x - 0.5f,
-                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NW) / 4.0f,
+                                   Game.gameWorld.Map.GetTile(x, z).GetCorner(Direction.NW) / Game.heightScale,
                                    z + 0.5f);
                     break;
             }
