@@ -6,7 +6,6 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using System.Runtime.InteropServices;
 using TTDotNet.Engine.Terrain;
-using Coordinate = TTDotNet.Util.Coordinate;
 using Rectangle = System.Drawing.Rectangle;
 using TTDotNet.Util;
 using System.Diagnostics;
