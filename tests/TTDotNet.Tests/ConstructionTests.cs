@@ -119,7 +119,7 @@ namespace TTDotNet.Tests
                 // the +X side's triangle, most of the way to that corner:
                 Game.gameWorld.Map.EditLand(new CornerHeight(11, 6, 4));
                 Game.gameWorld.Map.UpdateLand();
-                float centre = Game.gameWorld.Map.GetTileHeight(10, 6) / 4f;
+                float centre = Game.gameWorld.Map.GetTileHeight(10, 6) / Game.heightScale;
                 GridPickData data = game.Pick(game.ScreenOf(0.2f * 10 + 0.8f * 10.5f, 0.2f * centre + 0.7f, 0.2f * 6 + 0.1f * 6.5f + 0.7f * 5.5f));
                 Assert.Equal(new Coordinate(10, 6), data.Coord);
                 Assert.Equal(RotateType.Ninety, data.TileSide);

@@ -138,7 +138,7 @@ namespace TTDotNet.Tests
         /// <summary>Where the camera shows a point on the land.</summary>
         static Point At(PlayedGame game, float x, float z)
         {
-            return game.ScreenOf(x, Game.gameWorld.Map.GetTileMaxHeight((int)Math.Round(x), (int)Math.Round(z)) / 4f, z);
+            return game.ScreenOf(x, Game.gameWorld.Map.GetTileMaxHeight((int)Math.Round(x), (int)Math.Round(z)) / Game.heightScale, z);
         }
 
         static void Drag(PlayedGame game, Point from, Point to)
